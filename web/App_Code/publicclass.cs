@@ -604,6 +604,10 @@ public class publicclass
             }
         }
     }
+    public class DatabaseAccess : mysql
+    {
+        public DatabaseAccess(string conn) : base(conn) { }
+    }
     public class biaoji //用于提取数据库中数据
     {
         private string yuanchuan;
@@ -811,7 +815,7 @@ public class userclass
         mymessage.IsBodyHtml = true;
         mymessage.Priority = MailPriority.Normal;
         // the important part -- configuring the SMTP client
-        SmtpClient client = new SmtpClient("mail.site.example");
+        SmtpClient client = new SmtpClient();
         client.UseDefaultCredentials = false;
         client.Credentials = new System.Net.NetworkCredential("user", "SMTP_PASSWORD");  //提供SMTP的用户名与密码
         client.DeliveryMethod = SmtpDeliveryMethod.Network;

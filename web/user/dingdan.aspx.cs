@@ -143,7 +143,7 @@ public partial class user_dingdan : System.Web.UI.Page
          */
 
 
-        string url = "http://pay.168reg.cn/check-order.do?";
+        string url = System.Configuration.ConfigurationManager.AppSettings["payurl"];
 
         //当前网站会员编码
         string userid = class1.reg_userid.Trim();

@@ -55,7 +55,7 @@ public partial class user_send_mail : System.Web.UI.Page
             mm.BodyEncoding = System.Text.Encoding.GetEncoding("gb2312");
             mm.IsBodyHtml = true;
             mm.Priority = MailPriority.Normal;
-            SmtpClient client = new SmtpClient("mail.filestore.example");
+            SmtpClient client = new SmtpClient();
             client.UseDefaultCredentials = false;
             client.Credentials = new NetworkCredential("file", "SMTP_PASSWORD");
             client.DeliveryMethod = SmtpDeliveryMethod.Network;
