@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
 
 // A browser for the started site (SITE_URL, default http://127.0.0.1:8080/): keeps cookies,
@@ -43,6 +45,37 @@ public class Browser
         }
         for (int i = 0; i + 1 < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
         return new List<KeyValuePair<string, string>>(form);
+    }
+
+    // Posts the last page's form (or `path`'s) as a browser's multipart upload: hidden fields and these pairs first,
+    // then the file as AttachFile (myHttpModule looks for UploadID before it).
+    public string Upload(string path, string fileName, byte[] content, params string[] fields)
+    {
+        if (path != null) Get(path);
+        var boundary = "----FileStoreTest" + Guid.NewGuid().ToString("N");
+        var body = new MemoryStream();
+        Action<string> write = text => { var bytes = Encoding.UTF8.GetBytes(text); body.Write(bytes, 0, bytes.Length); };
+        foreach (var field in Fields(fields))
+            write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+        write("--" + boundary + "\r\nContent-Disposition: form-data; name=\"AttachFile\"; filename=\"" + fileName
+            + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+        body.Write(content, 0, content.Length);
+        write("\r\n--" + boundary + "--\r\n");
+        var request = new ByteArrayContent(body.ToArray());
+        request.Headers.TryAddWithoutValidation("Content-Type", "multipart/form-data; boundary=" + boundary);
+        return Read(Http.PostAsync(Response.RequestMessage.RequestUri, request).Result);
+    }
+
+    public const string Password = "pw2026";
+
+    // Registers a new member through vip-login.aspx; the browser is then logged in as it.
+    public string Register(string prefix)
+    {
+        var id = prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        Get("vip-login.aspx");
+        Post(null, "CheckNumber", CheckNumber(), "zhuce_userid", id, "zhuce_password", Password,
+            "zhuce_password1", Password, "zhuce_email", id + "@example.com", "zhuce_zhuce", "注册");
+        return id;
     }
 
     // Reads the check number the way the site stores it: the cookie publicclass.mycookie writes for "cn".
