@@ -94,6 +94,14 @@ public class Browser
         return WebUtility.UrlDecode(site.jiemi(value));
     }
 
+    // What the SMTP stand-in received so far (scripts/start logs it under RUN_DIR).
+    public static string Mails()
+    {
+        var run = Environment.GetEnvironmentVariable("RUN_DIR");
+        using (var log = new FileStream(Path.Combine(run, "log/smtp.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            return new StreamReader(log).ReadToEnd();
+    }
+
     public string Read(HttpResponseMessage response)
     {
         Response = response;

@@ -547,8 +547,11 @@ public class publicclass
     }
     public void input_check()
     {
-        string returnstr = HttpContext.Current.Request.Form.ToString();
-        returnstr = returnstr + HttpContext.Current.Request.QueryString.ToString();
+        // the URL-encoded text of the form and query string, as ASP.NET's Request.Form.ToString() gives it
+        System.Collections.Specialized.NameValueCollection input = HttpUtility.ParseQueryString("");
+        input.Add(HttpContext.Current.Request.Form);
+        input.Add(HttpContext.Current.Request.QueryString);
+        string returnstr = input.ToString().Replace("%27", "'");
         if (returnstr.IndexOf("+") >= 0 || returnstr.IndexOf("%3c") >= 0
             || returnstr.IndexOf("%3e") >= 0 || returnstr.IndexOf("%3b") >= 0
             || returnstr.IndexOf("'") >= 0)
