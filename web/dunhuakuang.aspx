@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="dunhuakuang.aspx.cs" Inherits="dunhuakuang" %>

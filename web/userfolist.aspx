@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="userfolist.aspx.cs" Inherits="FolderListPage" %>
