@@ -167,7 +167,6 @@ public class Network_set_Network : System.Web.UI.Page
         {
             return;
         }
-        password = TextBox1.Text.Trim();
         publicclass.mysql sql = new publicclass.mysql(class1.zhong);
         string sqlstr = "update [Network] set [password]='" + class1.jiami(password).Replace("'", "''") + "' where [id]='" + NetworkID.Trim().Replace("'", "''") + "' and [owner]='" + userid.Trim().Replace("'", "''") + "'";
         sql.setcommand(sqlstr);
