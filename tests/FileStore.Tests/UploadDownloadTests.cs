@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// up.aspx (visitors' upload) and file.aspx (download by number).
+public class UploadDownloadTests
+{
+    static byte[] Bytes(int length)
+    {
+        var bytes = new byte[length];
+        new Random(length).NextBytes(bytes);
+        return bytes;
+    }
+
+    // Uploads through up.aspx as a visitor and returns the number the page links to ("" when it shows none).
+    static string Upload(Browser browser, string name, byte[] content, string password = "")
+    {
+        browser.Upload("up.aspx", name, content, "TextBox3", password, "Upload", "上传");
+        return Regex.Match(browser.Html, "<a[^>]*href=\"[^\"]*file\\.aspx\\?number=(\\w+)\"").Groups[1].Value;
+    }
+
+    // Posts file.aspx's form (the download button) and returns the raw answer.
+    static HttpResponseMessage Press(Browser browser, params string[] fields)
+    {
+        var form = new FormUrlEncodedContent(browser.Fields(fields));
+        return browser.Http.PostAsync(browser.Response.RequestMessage.RequestUri, form).Result;
+    }
+
+    [Fact]
+    public void VisitorUploadsAndAnyoneDownloadsTheSameBytes()
+    {
+        var content = Bytes(3000);
+        var id = Upload(new Browser(), "notes.txt", content);
+        Assert.NotEqual("", id);
+
+        var other = new Browser();
+        other.Get("file.aspx?number=" + id);
+        foreach (var shown in new[] { id, "notes.txt", "2.93KB", ".txt", "127.0.0.1" })
+            Assert.Contains(">" + shown + "<", other.Html);
+        Assert.Contains("id=\"Label6\">0<", other.Html);
+        Assert.DoesNotContain("TextBox1", other.Html);
+
+        var answer = Press(other, "Button1", "下载");
+        Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
+        Assert.Equal(content, answer.Content.ReadAsByteArrayAsync().Result);
+    }
+
+    [Fact]
+    public void DownloadPasswordIsCheckedBeforeTheFileIsGiven()
+    {
+        var content = Bytes(5000);
+        var id = Upload(new Browser(), "secret.zip", content, "open123");
+
+        var other = new Browser();
+        other.Get("file.aspx?number=" + id);
+        Assert.Contains("name=\"TextBox1\"", other.Html);
+        other.Post(null, "TextBox1", "wrong1", "Button1", "下载");
+        Assert.Contains("下载密码错误，请输入正确的密码", other.Html);
+        Assert.Matches("id=\"td1\"[^>]*style=\"border:#ff0000 thin solid", other.Html);
+
+        var answer = Press(other, "TextBox1", "open123", "Button1", "下载");
+        Assert.Equal(content, answer.Content.ReadAsByteArrayAsync().Result);
+    }
+
+    [Fact]
+    public void ImageWithoutPasswordIsAnsweredInline()
+    {
+        var content = Bytes(2000);
+        var id = Upload(new Browser(), "photo.png", content);
+        var answer = new Browser().Http.GetAsync("file.aspx?number=" + id).Result;
+        Assert.Equal(content, answer.Content.ReadAsByteArrayAsync().Result);
+    }
+
+    [Fact]
+    public void RangeRequestResumesFromTheOffset()
+    {
+        var content = Bytes(40000);
+        var id = Upload(new Browser(), "movie.avi", content);
+        var request = new HttpRequestMessage(HttpMethod.Get, "file.aspx?number=" + id);
+        request.Headers.TryAddWithoutValidation("Range", "bytes=25000-");
+        var answer = new Browser().Http.SendAsync(request).Result;
+        Assert.Equal(HttpStatusCode.PartialContent, answer.StatusCode);
+        Assert.Equal(content.Skip(25000).ToArray(), answer.Content.ReadAsByteArrayAsync().Result);
+    }
+
+    [Fact]
+    public void RefusedExtensionIsNotStored()
+    {
+        var browser = new Browser();
+        var id = Upload(browser, "setup.exe", Bytes(1000));
+        Assert.Contains("无法支持.exe文件", browser.Html);
+        Assert.Equal("", id);
+    }
+
+    [Fact]
+    public void UnknownNumberGoesToErrPage()
+    {
+        var browser = new Browser();
+        browser.Get("file.aspx?number=nosuchfile");
+        Assert.EndsWith("/err.htm", browser.Response.RequestMessage.RequestUri.AbsolutePath);
+        Assert.Equal(HttpStatusCode.OK, browser.Response.StatusCode);
+    }
+}
