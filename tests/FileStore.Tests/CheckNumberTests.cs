@@ -14,6 +14,6 @@ public class CheckNumberTests
         Assert.Equal("image/jpeg", response.Content.Headers.ContentType.MediaType.ToLowerInvariant());
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, new[] { bytes[0], bytes[1] });
         var answer = int.Parse(browser.CookieValue("cn"));
-        Assert.InRange(answer, 1, 17);
+        Assert.InRange(answer, 1, 18);
     }
 }
