@@ -34,7 +34,7 @@ public partial class guanli_guanliyuan : System.Web.UI.Page
 
         if (!this.IsPostBack)
         {
-
+            guanli_id = mycookie1.value("userid");
             LoadAdminDropDown();
         }
 

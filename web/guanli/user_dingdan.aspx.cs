@@ -113,6 +113,7 @@ public partial class user_dingdan : System.Web.UI.Page
             button1 = new LinkButton();
             button1.Text = "确认支付";
             button1.ToolTip = sdr1.GetValue(0).ToString().Trim();
+            button1.ID = "fu" + button1.ToolTip; // 固定ID: 点击后LoadOrders()重建时ID不变
             button1.Click += new EventHandler(this.LinkButton1_Click);//动态按钮（LinkButton)增加一个动态事件 
             range.Controls.Add(button1);
             range2.Cells.Add(range);

@@ -48,7 +48,7 @@ public partial class UserListPage : System.Web.UI.Page
         sdr = mysql1.setcommand("select id from [user] order by id");
         while (sdr.Read())
         {
-            Response.Write("<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;</td><td><img src=\"images/close.jpg\" alt =\"\" onclick=\"f1_s('" + class1.jiami(sdr.GetValue(0).ToString().Trim()) + "','vip-file.aspx')\"/>" + sdr.GetValue(0).ToString().Trim() + "</td></tr>");
+            Response.Write("<tr><td>&nbsp;&nbsp;&nbsp;&nbsp;</td><td><img src=\"images/close.jpg\" alt =\"\" onclick=\"f1_s('" + class1.jiami(sdr.GetValue(0).ToString().Trim()) + "','user_file.aspx')\"/>" + sdr.GetValue(0).ToString().Trim() + "</td></tr>");
         }
         mysql1.close();
 
