@@ -110,6 +110,7 @@ public partial class user_dingdan : System.Web.UI.Page
             xhj = new LinkButton();
             xhj.Text = "确认支付";
             xhj.ToolTip = dr.GetValue(0).ToString().Trim();
+            xhj.ID = "fu" + xhj.ToolTip; // 固定ID: 点击后rf()重建时ID不变
             xhj.Click += new EventHandler(LinkButton1_Click);
 
             if (dr.GetValue(1).ToString().Trim() == "")
@@ -165,6 +166,7 @@ public partial class user_dingdan : System.Web.UI.Page
         Stream tempStream = client.OpenRead(url);
         StreamReader sr = new StreamReader(tempStream);
         String strInfor = sr.ReadToEnd();
+        sr.Close(); // 不关闭则连接不还, 第三次查询起一直等待
 
         if (strInfor.Substring(2, 1) == "1")
         {
