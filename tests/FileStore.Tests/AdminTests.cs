@@ -10,8 +10,6 @@ using Xunit;
 // guanli/: the administration pages, used by the top administrator (Admin) as a browser does.
 public class AdminTests
 {
-    static string Fresh(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
-
     static Browser Member(string prefix, out string id) { var b = new Browser(); id = b.Register(prefix); return b; }
 
     // The first argument of the call function('X','name') the page wrote for name.
@@ -66,7 +64,7 @@ public class AdminTests
     public void GuanliyuanRegistersAdministratorsAndGivesAndTakesTheType()
     {
         var admin = Admin.Browser();
-        var added = Fresh("adm");
+        var added = Browser.Fresh("adm");
         admin.Post("guanli/guanliyuan.aspx", "zhuce_userid", added, "zhuce_password", Browser.Password,
             "zhuce_password1", Browser.Password, "zhuce_email", added + "@example.com", "zhuce_zhuce", "注册");
         Assert.Contains("注册并授权成功", admin.Html);
@@ -89,7 +87,7 @@ public class AdminTests
     public void ItemAspxAddsListsAndDeletesItems()
     {
         var admin = Admin.Browser();
-        var name = Fresh("item");
+        var name = Browser.Fresh("item");
         Assert.Equal("", AddItem(admin, name, "x"));
         Assert.Contains("效果，价格，有效期，必须是数字", admin.Html);
         var number = AddItem(admin, name);
@@ -137,7 +135,7 @@ public class AdminTests
         Func<string[], bool> saved = values => admin.Post("guanli/server.aspx",
             names.Zip(values, (n, v) => new[] { n, v }).SelectMany(p => p).Concat(new[] { "gaoji", "保存" }).ToArray()).Contains("设置成功");
         var original = shown();
-        var changed = new[] { Fresh("站点"), "20", "15", "7", "300", "12345", Fresh("key") };
+        var changed = new[] { Browser.Fresh("站点"), "20", "15", "7", "300", "12345", Browser.Fresh("key") };
         try
         {
             Assert.True(soon(() => saved(changed)));
@@ -153,8 +151,8 @@ public class AdminTests
     [Fact]
     public void ChazhaoFindsAFileByIdAndDeletesItAndItsStoredFile()
     {
-        var content = Encoding.UTF8.GetBytes(Fresh("content"));
-        var name = Fresh("find") + ".txt";
+        var content = Encoding.UTF8.GetBytes(Browser.Fresh("content"));
+        var name = Browser.Fresh("find") + ".txt";
         var id = Upload(new Browser(), "up.aspx", name, content);
         var files = Path.Combine(Environment.GetEnvironmentVariable("RUN_DIR") ?? AppDomain.CurrentDomain.BaseDirectory + "../../../../../.run", "site/file");
         Func<bool> stored = () => Directory.GetFiles(files).Any(f => File.ReadAllBytes(f).SequenceEqual(content));
@@ -169,7 +167,7 @@ public class AdminTests
     [Fact]
     public void GgListsUploadDaysAndGonggongShowsAndDeletesThatDaysFiles()
     {
-        var name = Fresh("day") + ".txt";
+        var name = Browser.Fresh("day") + ".txt";
         var id = Upload(new Browser(), "up.aspx", name, Encoding.UTF8.GetBytes(name));
         var admin = Admin.Browser();
         var q = Regex.Match(admin.Get("guanli/gg.aspx"), "f1_s\\('([^']*)','gonggong.aspx'\\)\"/>" + DateTime.Now.ToString("yyyy-MM-dd")).Groups[1].Value;
@@ -184,7 +182,7 @@ public class AdminTests
     [Fact]
     public void UserFileShowsAMembersFilesMovesAndDeletesThemAndSetsTheSpace()
     {
-        var name = Fresh("mine") + ".txt";
+        var name = Browser.Fresh("mine") + ".txt";
         Upload(Member("files", out var id), "upload.aspx", name, Encoding.UTF8.GetBytes(name));
         var admin = Admin.Browser();
         var q = Regex.Match(admin.Get("guanli/vip-file.aspx"), "f1_s\\('([^']*)','user_file.aspx'\\)\"/>" + id + "<").Groups[1].Value;
@@ -204,7 +202,7 @@ public class AdminTests
     public void UserDingdanFindsAMembersOrdersAndMarksOnePaid()
     {
         var admin = Admin.Browser();
-        var number = AddItem(admin, Fresh("order"));
+        var number = AddItem(admin, Browser.Fresh("order"));
         var buyer = Member("buyer", out var id);
         buyer.Get("user/updingdan.aspx?number=" + number);
         buyer.Get("user/updingdan.aspx?number=" + number);

@@ -68,10 +68,16 @@ public class Browser
 
     public const string Password = "pw2026";
 
+    // A name no test used before: the prefix and 8 random characters.
+    public static string Fresh(string prefix)
+    {
+        return prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+    }
+
     // Registers a new member through vip-login.aspx; the browser is then logged in as it.
     public string Register(string prefix)
     {
-        var id = prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        var id = Fresh(prefix);
         Get("vip-login.aspx");
         Post(null, "CheckNumber", CheckNumber(), "zhuce_userid", id, "zhuce_password", Password,
             "zhuce_password1", Password, "zhuce_email", id + "@example.com", "zhuce_zhuce", "注册");

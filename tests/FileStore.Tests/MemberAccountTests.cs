@@ -5,8 +5,6 @@ using Xunit;
 // user/: the member's page and its contacts, the password, items, orders and their use.
 public class MemberAccountTests
 {
-    static string Unique(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
-
     // The target of the n-th "确认支付" LinkButton on the last page read.
     static string PayButton(Browser browser, int n = 0)
     {
@@ -44,7 +42,7 @@ public class MemberAccountTests
     [Fact]
     public void TheMemberPageListsTheContactsByType()
     {
-        var number = Unique("tel");
+        var number = Browser.Fresh("tel");
         Admin.Browser().Post("guanli/kefu1.aspx", "DropDownList1", "电话", "caozuo", "RadioButton1", "TextBox1", number,
             "Button1", "确定");
         var member = new Browser();
@@ -86,11 +84,11 @@ public class MemberAccountTests
     {
         var member = new Browser();
         member.Register("buy");
-        AddAndOrder(member, Unique("item"), "10");
+        AddAndOrder(member, Browser.Fresh("item"), "10");
         Assert.EndsWith("/user/dingdan.aspx", member.Response.RequestMessage.RequestUri.AbsolutePath);
         Assert.Contains("扩容10MB", member.Html);
         Assert.Contains("未支付定单", member.Html);
-        AddAndOrder(member, Unique("item"), "20");
+        AddAndOrder(member, Browser.Fresh("item"), "20");
         // each button, after another's answer, asks the gateway again (three asks: the answers are closed)
         foreach (var n in new[] { 0, 1, 0 })
         {
@@ -105,7 +103,7 @@ public class MemberAccountTests
     {
         var member = new Browser();
         var id = member.Register("use");
-        AddAndOrder(member, Unique("item"), "7");
+        AddAndOrder(member, Browser.Fresh("item"), "7");
         var before = TotalSpace(member);
         Assert.DoesNotContain("立即使用", member.Get("user/user_item.aspx"));
         Pay(id);
@@ -123,7 +121,7 @@ public class MemberAccountTests
     {
         var member = new Browser();
         var id = member.Register("own");
-        AddAndOrder(member, Unique("item"), "3");
+        AddAndOrder(member, Browser.Fresh("item"), "3");
         var number = Regex.Match(member.Html, @"<td[^>]*>(\d+)</td>").Groups[1].Value;
         member.Get("user/user_item.aspx?number=" + number);
         Pay(id);
