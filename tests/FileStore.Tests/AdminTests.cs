@@ -10,8 +10,6 @@ using Xunit;
 // guanli/: the administration pages, used by the top administrator (Admin) as a browser does.
 public class AdminTests
 {
-    static Browser Member(string prefix, out string id) { var b = new Browser(); id = b.Register(prefix); return b; }
-
     // The first argument of the call function('X','name') the page wrote for name.
     static string Arg(string html, string function, string name)
     {
@@ -47,7 +45,7 @@ public class AdminTests
     public void OnceThereIsATopAdministratorLoginAspxMakesNoOther()
     {
         Admin.Browser();
-        var member = Member("grab", out var id);
+        var member = Browser.Member("grab", out var id);
         member.Post("guanli/login.aspx", "TextBox1", id, "Button2", "授权");
         Assert.Equal("管理员信息不正确", member.Get("guanli/guanliyuan.aspx"));
     }
@@ -55,7 +53,7 @@ public class AdminTests
     [Fact]
     public void EveryPageButLoginRefusesAMemberWhoIsNoAdministrator()
     {
-        var member = Member("nosy", out _);
+        var member = Browser.Member("nosy", out _);
         foreach (var page in "chazhao gg gonggong guanliyuan item kefu1 server user_dingdan user_file vip-file".Split(' '))
             Assert.Equal("管理员信息不正确", member.Get("guanli/" + page + ".aspx"));
     }
@@ -74,7 +72,7 @@ public class AdminTests
         admin.Post(null, "TextBox1", Admin.Id, "Button2", "授权");
         Assert.Contains("顶级帐号不能变为一般管理帐号", admin.Html);
 
-        var member = Member("made", out var id);
+        var member = Browser.Member("made", out var id);
         admin.Post(null, "TextBox1", id, "Button2", "授权");
         Assert.Contains("授权成功，" + id + "已有了管理权限", admin.Html);
         Assert.Contains("rongqi", member.Get("guanli/item.aspx"));
@@ -183,7 +181,7 @@ public class AdminTests
     public void UserFileShowsAMembersFilesMovesAndDeletesThemAndSetsTheSpace()
     {
         var name = Browser.Fresh("mine") + ".txt";
-        Upload(Member("files", out var id), "upload.aspx", name, Encoding.UTF8.GetBytes(name));
+        Upload(Browser.Member("files", out var id), "upload.aspx", name, Encoding.UTF8.GetBytes(name));
         var admin = Admin.Browser();
         var q = Regex.Match(admin.Get("guanli/vip-file.aspx"), "f1_s\\('([^']*)','user_file.aspx'\\)\"/>" + id + "<").Groups[1].Value;
         Assert.Contains(name, admin.Get("guanli/user_file.aspx?q=" + q));
@@ -203,7 +201,7 @@ public class AdminTests
     {
         var admin = Admin.Browser();
         var number = AddItem(admin, Browser.Fresh("order"));
-        var buyer = Member("buyer", out var id);
+        var buyer = Browser.Member("buyer", out var id);
         buyer.Get("user/updingdan.aspx?number=" + number);
         buyer.Get("user/updingdan.aspx?number=" + number);
         Assert.Contains("未支付定单", admin.Post("guanli/user_dingdan.aspx", "DropDownList1", "owner", "tiaojian", id, "chaxun", "查找"));

@@ -84,6 +84,14 @@ public class Browser
         return id;
     }
 
+    // A new browser logged in as a new member (Register); id is the member's id.
+    public static Browser Member(string prefix, out string id)
+    {
+        var browser = new Browser();
+        id = browser.Register(prefix);
+        return browser;
+    }
+
     // Reads the check number the way the site stores it: the cookie publicclass.mycookie writes for "cn".
     public string CheckNumber()
     {

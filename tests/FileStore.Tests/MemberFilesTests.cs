@@ -29,17 +29,10 @@ public class MemberFilesTests
         return Id(b.Get("userfolist.aspx?caozuo=xinjian&mulu=" + mulu + "&name=" + Uri.EscapeDataString(name)), name, "w");
     }
 
-    static Browser Member(string prefix)
-    {
-        var b = new Browser();
-        b.Register(prefix);
-        return b;
-    }
-
     [Fact]
     public void UploadedFileIsListedAtTheTopWithTheUsedSpace()
     {
-        var b = Member("up");
+        var b = Browser.Member("up", out _);
         Assert.EndsWith("/vip-up.aspx", b.Response.RequestMessage.RequestUri.AbsolutePath);
         Assert.Contains("src=\"upload.aspx\"", b.Html);
         Assert.Contains("<form id=\"xiazai\" action=\"file.aspx\"", b.Html);
@@ -53,7 +46,7 @@ public class MemberFilesTests
     [Fact]
     public void FolderIsCreatedRenamedOpenedAndLeftByItsParentEntry()
     {
-        var b = Member("dir");
+        var b = Browser.Member("dir", out _);
         Assert.Contains("xinjian(xinjian_text1.value)", b.Get("dunhuakuang.aspx?caozuo=xinjian"));
         var a = NewFolder(b, "zhu", "新建文件夹");
         Assert.NotEqual("", a);
@@ -73,7 +66,7 @@ public class MemberFilesTests
     [Fact]
     public void FilesAndFoldersAreMovedAndDeletedWithTheStoredFile()
     {
-        var b = Member("mv");
+        var b = Browser.Member("mv", out _);
         var f = Upload(b, "move.txt");
         var a = NewFolder(b, "zhu", "A");
         var c = NewFolder(b, "zhu", "B");
@@ -97,7 +90,7 @@ public class MemberFilesTests
     [Fact]
     public void FileAndFolderInformationIsShown()
     {
-        var b = Member("info");
+        var b = Browser.Member("info", out _);
         var f = Upload(b, "info.txt");
         var a = NewFolder(b, "zhu", "docs");
         b.Get("userfolist.aspx?caozuo=movefile&file=" + f + "&wenjianjia=" + a + "&mulu=zhu");
@@ -108,7 +101,7 @@ public class MemberFilesTests
     [Fact]
     public void PublishedLinkIsMailedToAFriend()
     {
-        var b = Member("pub");
+        var b = Browser.Member("pub", out _);
         var f = Upload(b, "share.txt");
         var link = Browser.Site + "file.aspx?number=" + f;
         Assert.Contains("href='" + link + "'", b.Get("dunhuakuang.aspx?caozuo=fabu&file=" + f + "&name=share.txt"));
@@ -121,10 +114,10 @@ public class MemberFilesTests
     [Fact]
     public void AnotherMembersFileOrFolderIsNotChanged()
     {
-        var owner = Member("own");
+        var owner = Browser.Member("own", out _);
         var f = Upload(owner, "mine.txt");
         var a = NewFolder(owner, "zhu", "mine");
-        var other = Member("oth");
+        var other = Browser.Member("oth", out _);
         foreach (var query in new[] { "df&file=" + f, "movefile&file=" + f + "&wenjianjia=zhu", "cm&wenjianjia=" + a + "&name=x",
             "movefolder&folder=" + a + "&wenjianjia=zhu", "dw&wenjianjia=" + a, "xinjian&name=x&mulu=" + a, "liebiao&mulu=" + a })
             Assert.Equal("没有操作权限", other.Get("userfolist.aspx?caozuo=" + query));
