@@ -152,7 +152,7 @@ public class AdminTests
         var content = Encoding.UTF8.GetBytes(Browser.Fresh("content"));
         var name = Browser.Fresh("find") + ".txt";
         var id = Upload(new Browser(), "up.aspx", name, content);
-        var files = Path.Combine(Environment.GetEnvironmentVariable("RUN_DIR") ?? AppDomain.CurrentDomain.BaseDirectory + "../../../../../.run", "site/file");
+        var files = Browser.Run("site/file");
         Func<bool> stored = () => Directory.GetFiles(files).Any(f => File.ReadAllBytes(f).SequenceEqual(content));
         Assert.True(stored());
         var admin = Admin.Browser();

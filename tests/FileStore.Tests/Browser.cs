@@ -108,11 +108,16 @@ public class Browser
         return WebUtility.UrlDecode(site.jiemi(value));
     }
 
-    // What the SMTP stand-in received so far (scripts/start logs it under RUN_DIR).
+    // A path under the folder where scripts/start keeps this run (RUN_DIR, set by scripts/test).
+    public static string Run(string path)
+    {
+        return Path.Combine(Environment.GetEnvironmentVariable("RUN_DIR"), path);
+    }
+
+    // What the SMTP stand-in received so far.
     public static string Mails()
     {
-        var run = Environment.GetEnvironmentVariable("RUN_DIR");
-        using (var log = new FileStream(Path.Combine(run, "log/smtp.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        using (var log = new FileStream(Run("log/smtp.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             return new StreamReader(log).ReadToEnd();
     }
 

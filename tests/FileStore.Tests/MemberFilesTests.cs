@@ -84,7 +84,7 @@ public class MemberFilesTests
         b.Get("file.aspx?number=" + f);
         Assert.EndsWith("/err.htm", b.Response.RequestMessage.RequestUri.AbsolutePath);
         var userid = b.CookieValue("userid");
-        Assert.Empty(Directory.GetFiles(Path.Combine(Environment.GetEnvironmentVariable("RUN_DIR"), "site/file"), "*_" + userid + ".txt"));
+        Assert.Empty(Directory.GetFiles(Browser.Run("site/file"), "*_" + userid + ".txt"));
     }
 
     [Fact]
