@@ -105,6 +105,7 @@
         <input type="button" value="建立局域网" onclick="dakai('caozuo=Create_Network')" />
         <input type="button" value="加入局域网" onclick="dakai('caozuo=Enter_Network')" />
         <input type="button" value="设置局域网" onclick="selected('N', 'caozuo=set_Network&folder=')" />
+        <a href="user/user.aspx">会员中心</a>
     </div>
     <div id="kongjian" style="position: relative; width: 190px; border: 1px solid #999">
         <div id="rongliang"></div>

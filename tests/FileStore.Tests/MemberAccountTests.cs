@@ -47,6 +47,7 @@ public class MemberAccountTests
             "Button1", "确定");
         var member = new Browser();
         var id = member.Register("kefu");
+        Assert.Contains("<a href=\"user/user.aspx\">会员中心</a>", member.Html);
         var html = member.Get("user/user.aspx");
         Assert.Contains(id, html);
         Assert.Matches("电话:<br />(&nbsp;&nbsp; &nbsp;&nbsp;[^<]*<br />)*&nbsp;&nbsp; &nbsp;&nbsp;" + number + "<br />", html);
