@@ -55,7 +55,11 @@ public class AdminTests
     {
         var member = Browser.Member("nosy", out _);
         foreach (var page in "chazhao gg gonggong guanliyuan item kefu1 server user_dingdan user_file vip-file".Split(' '))
+        {
             Assert.Equal("管理员信息不正确", member.Get("guanli/" + page + ".aspx"));
+            // a bare answer names its charset, that a browser reads it as UTF-8
+            Assert.Equal("utf-8", member.Response.Content.Headers.ContentType.CharSet);
+        }
     }
 
     [Fact]
