@@ -63,6 +63,14 @@ public partial class dunhuakuang : System.Web.UI.Page
         {
             Share_folder();
         }
+
+        //上传进度8 (myHttpModule 记在 Cache[UploadID]，没有时不写)
+        if (caozuo == "jindu")
+        {
+            jindu jinduinfo = Cache[Request["UploadID"].ToString().Trim()] as jindu;
+            if (jinduinfo != null)
+                Response.Write(jinduinfo.getbili() + " " + jinduinfo.getbiaozhun());
+        }
     }
     //新建文件夹
     protected void xinjian()

@@ -11,7 +11,7 @@
         <div id="file" runat="server">
             文件：<asp:FileUpload ID="AttachFile" runat="server" /> 最大<asp:Label ID="maxl" runat="server" /><br />
             下载密码：<asp:TextBox ID="TextBox3" runat="server" /> (可不填)<br />
-            <asp:Button ID="Upload" runat="server" Text="上传" OnClick="Upload_Click" />
+            <asp:Button ID="Upload" runat="server" Text="上传" OnClick="Upload_Click" /> <span id="jindu"></span>
         </div>
         <table id="ResultTable" runat="server" visible="false">
             <tr><td>下载地址：<a id="ResultLink" runat="server" target="_blank"></a></td></tr>
@@ -19,5 +19,6 @@
         </table>
         <asp:Label ID="banbeng" runat="server" />
     </form>
+    <script src="jindu.js"></script>
 </body>
 </html>

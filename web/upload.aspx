@@ -10,8 +10,9 @@
         <input type="hidden" id="UploadID" runat="server" />
         文件：<asp:FileUpload ID="AttachFile" runat="server" /> 最大<%= maxRequestLength() %><br />
         下载密码：<asp:TextBox ID="TextBox3" runat="server" /> (可不填)
-        <asp:Button ID="Upload" runat="server" Text="上传" OnClick="Upload_Click" />
+        <asp:Button ID="Upload" runat="server" Text="上传" OnClick="Upload_Click" /> <span id="jindu"></span>
         <asp:Label ID="banbeng" runat="server" />
     </form>
+    <script src="jindu.js"></script>
 </body>
 </html>

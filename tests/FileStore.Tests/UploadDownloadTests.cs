@@ -87,6 +87,18 @@ public class UploadDownloadTests
     }
 
     [Fact]
+    public void ProgressForAnUploadIdIsNothingBeforeAndCompleteAfterTheUpload()
+    {
+        var browser = new Browser();
+        browser.Get("up.aspx");
+        var uploadId = browser.Fields().Find(field => field.Key == "UploadID").Value;
+        var progress = "dunhuakuang.aspx?caozuo=jindu&UploadID=" + uploadId;
+        Assert.Equal("", new Browser().Get(progress));
+        browser.Upload(null, "progress.txt", Bytes(4000), "TextBox3", "", "Upload", "上传");
+        Assert.Equal("100% 上传完成，已转入服务端处理请稍候", new Browser().Get(progress));
+    }
+
+    [Fact]
     public void RefusedExtensionIsNotStored()
     {
         var browser = new Browser();
