@@ -89,7 +89,7 @@ public partial class dunhuakuang : System.Web.UI.Page
     {
         Response.Clear();
         Response.Write("<table border='0' cellpadding ='0' cellspacing ='0' style =' width : 100% ; height : 100% ; text-align : center ; vertical-align : middle '>");
-        Response.Write("<tr><td style='color : #000000'><input type='hidden' id='gaiming_h1' value='" + id.Trim() + "' />请输入新文件夹名：<input id='gaiming_text1' type='text' maxlength='50' value='" + name.Trim() + "'/></td></tr>");
+        Response.Write("<tr><td style='color : #000000'><input type='hidden' id='gaiming_h1' value='" + HttpUtility.HtmlEncode(id.Trim()) + "' />请输入新文件夹名：<input id='gaiming_text1' type='text' maxlength='50' value='" + HttpUtility.HtmlEncode(name.Trim()) + "'/></td></tr>");
         Response.Write("<tr><td style='background-color : #f0f0f0 ;'>");
         Response.Write("<input type='button' value='确定' onclick=\"yingyong_close();cm(gaiming_h1.value,gaiming_text1.value);\"/>" +
                        "<input type='button' value='取消' onclick=\"yingyong_close();\"/>");
@@ -101,12 +101,12 @@ public partial class dunhuakuang : System.Web.UI.Page
     {
         publicclass helpers = new publicclass();
         Response.Clear();
-        Response.Write("你的文件" + name.Trim() + "<br />的网络地址为:<br />");
-        Response.Write("<a href='" + helpers.up + "file.aspx?number=" + id.Trim() + "' target ='_blank'>" + helpers.up + "file.aspx?number=" + id.Trim() + "</a><br />");
+        Response.Write("你的文件" + HttpUtility.HtmlEncode(name.Trim()) + "<br />的网络地址为:<br />");
+        Response.Write("<a href='" + helpers.up + "file.aspx?number=" + HttpUtility.HtmlEncode(id.Trim()) + "' target ='_blank'>" + helpers.up + "file.aspx?number=" + HttpUtility.HtmlEncode(id.Trim()) + "</a><br />");
         Response.Write("复制以下地址，进行发布:<br />");
-        Response.Write("<input type='text' value='" + helpers.up + "file.aspx?number=" + id.Trim() + "' style='width:400px'/><br />");
+        Response.Write("<input type='text' value='" + helpers.up + "file.aspx?number=" + HttpUtility.HtmlEncode(id.Trim()) + "' style='width:400px'/><br />");
         Response.Write("<input type =\"text\" value=\"在此输入邮箱地址,发送邮件提醒好友\" id=\"Address\" style=\"width: 256px\" onmousedown=\"document.getElementById('Address').value='';\"" +
-        "/><input type =\"button\" value=\"发送\" onclick=\"email_huifu.innerHTML='正在发送邮件...';makeRequest('"+helpers.up+"user/send_mail.aspx?Address='+escape(document.getElementById('Address').value)+'&file="+id.Trim()+"',email_huifu);\"/>");
+        "/><input type =\"button\" value=\"发送\" onclick=\"email_huifu.innerHTML='正在发送邮件...';makeRequest('"+helpers.up+"user/send_mail.aspx?Address='+escape(document.getElementById('Address').value)+'&file="+Network_Network.jsattr(id.Trim())+"',email_huifu);\"/>");
         Response.Write("<div id=\"email_huifu\"></div>");
         Response.End();
     }
@@ -129,7 +129,7 @@ public partial class dunhuakuang : System.Web.UI.Page
     protected void set_Network()
     {
         Response.Clear();
-        Response.Write("<iframe src=\"Network/set_Network.aspx?folder=" + Request["folder"].Trim() + "\" allowTransparency=\"true\"  width =\"100%\" height =\"100%\" frameborder=\"0\"></iframe>");
+        Response.Write("<iframe src=\"Network/set_Network.aspx?folder=" + HttpUtility.UrlEncode(Request["folder"].Trim()) + "\" allowTransparency=\"true\"  width =\"100%\" height =\"100%\" frameborder=\"0\"></iframe>");
         Response.End();
     }
 
@@ -137,7 +137,7 @@ public partial class dunhuakuang : System.Web.UI.Page
     protected void Share_folder()
     {
         Response.Clear();
-        Response.Write("<iframe src=\"Network/Share_folder.aspx?folder=" + Request["folder"].Trim() + "\" allowTransparency=\"true\"  width =\"100%\" height =\"100%\" frameborder=\"0\"></iframe>");
+        Response.Write("<iframe src=\"Network/Share_folder.aspx?folder=" + HttpUtility.UrlEncode(Request["folder"].Trim()) + "\" allowTransparency=\"true\"  width =\"100%\" height =\"100%\" frameborder=\"0\"></iframe>");
         Response.End();
     }
 }

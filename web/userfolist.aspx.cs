@@ -120,7 +120,7 @@ public partial class FolderListPage : System.Web.UI.Page
         {
             while (dr.Read())
             {
-                Response.Write("<li onmousedown=\"xuanzhong.speak(this,'" + dr.GetValue(0).ToString().Trim() + "','" + dr.GetValue(1).ToString().Trim() + "','w');window.event.cancelBubble=true;\" ondblclick=\"folderpath.open('" + dr.GetValue(0).ToString().Trim() + "','" + dr.GetValue(1).ToString().Trim() + "');\" onmouseup =\"tuodong.style.display='none';if((xuanzhong.type=='f' || xuanzhong.type=='w') && xuanzhong.id!='" + dr.GetValue(0).ToString().Trim() + "')yidong(xuanzhong.id,'"+dr.GetValue(0).ToString().Trim()+"',xuanzhong.type)\"><img src='ico/wenjianjia.gif' width ='37px' height ='36px' alt='双击进入文件夹'/><br />" + dr.GetValue(1).ToString().Trim() + "</li>");
+                Response.Write("<li onmousedown=\"xuanzhong.speak(this,'" + dr.GetValue(0).ToString().Trim() + "','" + Network_Network.jsattr(dr.GetValue(1).ToString().Trim()) + "','w');window.event.cancelBubble=true;\" ondblclick=\"folderpath.open('" + dr.GetValue(0).ToString().Trim() + "','" + Network_Network.jsattr(dr.GetValue(1).ToString().Trim()) + "');\" onmouseup =\"tuodong.style.display='none';if((xuanzhong.type=='f' || xuanzhong.type=='w') && xuanzhong.id!='" + dr.GetValue(0).ToString().Trim() + "')yidong(xuanzhong.id,'"+dr.GetValue(0).ToString().Trim()+"',xuanzhong.type)\"><img src='ico/wenjianjia.gif' width ='37px' height ='36px' alt='双击进入文件夹'/><br />" + HttpUtility.HtmlEncode(dr.GetValue(1).ToString().Trim()) + "</li>");
             }
         }
         //列表-文件
@@ -129,10 +129,10 @@ public partial class FolderListPage : System.Web.UI.Page
 
             while (dr.Read())
             {
-                Response.Write("<li onmousedown=\"xuanzhong.speak(this,'" + dr.GetValue(0).ToString().Trim() + "','" + dr.GetValue(1).ToString().Trim() + "','f');window.event.cancelBubble=true;\" ondblclick=\"document.getElementById('file').value='" + dr.GetValue(0).ToString().Trim() + "';xiazai.submit();\"><img src='ico/");
+                Response.Write("<li onmousedown=\"xuanzhong.speak(this,'" + dr.GetValue(0).ToString().Trim() + "','" + Network_Network.jsattr(dr.GetValue(1).ToString().Trim()) + "','f');window.event.cancelBubble=true;\" ondblclick=\"document.getElementById('file').value='" + dr.GetValue(0).ToString().Trim() + "';xiazai.submit();\"><img src='ico/");
 
                 Response.Write(Helpers.type(dr.GetValue(2).ToString().Trim()));
-                Response.Write("' width ='37px' height ='36px' alt=''/><br />" + dr.GetValue(1).ToString().Trim() + "</li>");
+                Response.Write("' width ='37px' height ='36px' alt=''/><br />" + HttpUtility.HtmlEncode(dr.GetValue(1).ToString().Trim()) + "</li>");
             }
         }
         sql.close();

@@ -34,7 +34,7 @@
                 if (type == 'w' && !inNetwork) makeRequest('userfolist.aspx?caozuo=wenjianjiaxinxi&mulu=' + id, xinxi);
                 if ((type == 'w' && inNetwork) || type == 'NFD') makeRequest('Network/Network.aspx?event=folderinfo&folder=' + id, xinxi);
                 if (type == 'N') makeRequest('Network/Network.aspx?event=Networkinfo&folder=' + id, xinxi);
-                tuodong.innerHTML = name;
+                tuodong.textContent = name;
             }
         };
         // open folders: [id, name] from the top ('zhu') down, one path per list
@@ -54,13 +54,13 @@
         function liebiao() {
             xuanzhong.type = null;
             xinxi.innerHTML = '';
-            wenjian_lujing.innerHTML = names(wenjianPath);
+            wenjian_lujing.textContent = names(wenjianPath);
             makeRequest('userfolist.aspx?caozuo=liebiao&mulu=' + mulu(), wenjian);
             makeRequest('userfolist.aspx?caozuo=rongliang', rongliang);
         }
         function wangluo_liebiao() {
             xuanzhong.type = null;
-            wangluo_lujing.innerHTML = names(wangluoPath);
+            wangluo_lujing.textContent = names(wangluoPath);
             makeRequest('Network/Network.aspx?event=list&folder=' + wangluoPath[wangluoPath.length - 1][0], wangluo);
         }
         // a change: its answer is the list, or a message to show

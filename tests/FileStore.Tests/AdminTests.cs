@@ -5,6 +5,7 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Web;
 using Xunit;
 
 // guanli/: the administration pages, used by the top administrator (Admin) as a browser does.
@@ -154,47 +155,55 @@ public class AdminTests
     public void ChazhaoFindsAFileByIdAndDeletesItAndItsStoredFile()
     {
         var content = Encoding.UTF8.GetBytes(Browser.Fresh("content"));
-        var name = Browser.Fresh("find") + ".txt";
+        var name = Browser.Fresh("find") + "&co.txt";
+        var shown = HttpUtility.HtmlEncode(name);
         var id = Upload(new Browser(), "up.aspx", name, content);
         var files = Browser.Run("site/file");
         Func<bool> stored = () => Directory.GetFiles(files).Any(f => File.ReadAllBytes(f).SequenceEqual(content));
         Assert.True(stored());
         var admin = Admin.Browser();
-        Assert.Contains(name + "[" + id + "]", admin.Post("guanli/chazhao.aspx", "TextBox1", id, "Button1", "查找"));
-        admin.Post(null, "TextBox1", id, "TextBox3", Arg(admin.Html, "shanchuwenjian", name), "Button4", "删除");
-        Assert.DoesNotContain(name, admin.Html);
+        Assert.Contains(shown + "[" + id + "]", admin.Post("guanli/chazhao.aspx", "TextBox1", id, "Button1", "查找"));
+        Assert.DoesNotContain(name, admin.Html); // the name is written as HTML text, in the link and in the script call
+        admin.Post(null, "TextBox1", id, "TextBox3", Arg(admin.Html, "shanchuwenjian", shown), "Button4", "删除");
+        Assert.DoesNotContain(shown, admin.Html);
         Assert.False(stored());
     }
 
     [Fact]
     public void GgListsUploadDaysAndGonggongShowsAndDeletesThatDaysFiles()
     {
-        var name = Browser.Fresh("day") + ".txt";
+        var name = Browser.Fresh("day") + "&co.txt";
+        var shown = HttpUtility.HtmlEncode(name);
         var id = Upload(new Browser(), "up.aspx", name, Encoding.UTF8.GetBytes(name));
         var admin = Admin.Browser();
         var q = Regex.Match(admin.Get("guanli/gg.aspx"), "f1_s\\('([^']*)','gonggong.aspx'\\)\"/>" + DateTime.Now.ToString("yyyy-MM-dd")).Groups[1].Value;
         Func<int> count = () => int.Parse(Regex.Match(admin.Get("guanli/gonggong.aspx?q=" + q), "共有(\\d+)个文件").Groups[1].Value);
         var before = count();
-        Assert.Contains(name + "[" + id + "]", admin.Html);
-        admin.Post(null, "TextBox3", Arg(admin.Html, "shanchuwenjian", name), "Button4", "删除");
+        Assert.Contains(shown + "[" + id + "]", admin.Html);
         Assert.DoesNotContain(name, admin.Html);
+        admin.Post(null, "TextBox3", Arg(admin.Html, "shanchuwenjian", shown), "Button4", "删除");
+        Assert.DoesNotContain(shown, admin.Html);
         Assert.Equal(before - 1, count());
     }
 
     [Fact]
     public void UserFileShowsAMembersFilesMovesAndDeletesThemAndSetsTheSpace()
     {
-        var name = Browser.Fresh("mine") + ".txt";
+        var name = Browser.Fresh("mine") + "&co.txt";
+        var shown = HttpUtility.HtmlEncode(name);
         Upload(Browser.Member("files", out var id), "upload.aspx", name, Encoding.UTF8.GetBytes(name));
         var admin = Admin.Browser();
+        Assert.Contains("用户名no&amp;body不存在", admin.Get("guanli/user_file.aspx?q1=" + Uri.EscapeDataString("no&body")));
         var q = Regex.Match(admin.Get("guanli/vip-file.aspx"), "f1_s\\('([^']*)','user_file.aspx'\\)\"/>" + id + "<").Groups[1].Value;
-        Assert.Contains(name, admin.Get("guanli/user_file.aspx?q=" + q));
-        admin.Post(null, "xinjian_name", "box", "Button2", "新建");
-        var folder = Arg(admin.Html, "shanchuwenjianja", "box");
-        admin.Post(null, "TextBox1", Arg(admin.Html, "yidongzhi", name), "DropDownList1", folder, "Button1", "移动");
-        Assert.True(admin.Html.IndexOf(name) > admin.Html.IndexOf("shanchuwenjianja('"));
-        admin.Post(null, "TextBox3", Arg(admin.Html, "shanchuwenjian", name), "Button4", "删除文件");
+        Assert.Contains(shown, admin.Get("guanli/user_file.aspx?q=" + q));
+        admin.Post(null, "xinjian_name", "box&co", "Button2", "新建");
         Assert.DoesNotContain(name, admin.Html);
+        Assert.DoesNotContain("box&co", admin.Html);
+        var folder = Arg(admin.Html, "shanchuwenjianja", "box&amp;co");
+        admin.Post(null, "TextBox1", Arg(admin.Html, "yidongzhi", shown), "DropDownList1", folder, "Button1", "移动");
+        Assert.True(admin.Html.IndexOf(shown) > admin.Html.IndexOf("shanchuwenjianja('"));
+        admin.Post(null, "TextBox3", Arg(admin.Html, "shanchuwenjian", shown), "Button4", "删除文件");
+        Assert.DoesNotContain(shown, admin.Html);
         admin.Post(null, "TextBox2", folder, "Button3", "删除文件夹");
         Assert.DoesNotContain("shanchuwenjianja('", admin.Html);
         Assert.Contains("共321MB", admin.Post(null, "rongliang_shezhi", "321", "Button5", "设置空间"));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Web;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -11,10 +12,10 @@ public class MemberFilesTests
         return b.Get("userfolist.aspx?caozuo=liebiao&mulu=" + mulu);
     }
 
-    // The id an item of this name and type ('f' file, 'w' folder) has in a list, "" when it is not there.
+    // The id an item of this name and type ('f' file, 'w' folder) has in a list (its name HTML-encoded), "" when it is not there.
     static string Id(string list, string name, string type)
     {
-        return Regex.Match(list, @"xuanzhong\.speak\(this,'(\w+)','" + Regex.Escape(name) + "','" + type + "'").Groups[1].Value;
+        return Regex.Match(list, @"xuanzhong\.speak\(this,'(\w+)','" + Regex.Escape(HttpUtility.HtmlEncode(name)) + "','" + type + "'").Groups[1].Value;
     }
 
     // Uploads through upload.aspx (the form vip-up.aspx frames); returns the file's id in the top-level list.
@@ -51,9 +52,11 @@ public class MemberFilesTests
         var a = NewFolder(b, "zhu", "新建文件夹");
         Assert.NotEqual("", a);
 
-        b.Get("dunhuakuang.aspx?caozuo=gaiming&wenjianjia=" + a + "&name=" + Uri.EscapeDataString("新建文件夹"));
+        b.Get("dunhuakuang.aspx?caozuo=gaiming&wenjianjia=" + a + "&name=" + Uri.EscapeDataString("新建&文件夹"));
         Assert.Contains("id='gaiming_h1' value='" + a + "'", b.Html);
-        Assert.Equal(a, Id(b.Get("userfolist.aspx?caozuo=cm&wenjianjia=" + a + "&name=" + Uri.EscapeDataString("照片")), "照片", "w"));
+        Assert.Contains("value='新建&amp;文件夹'", b.Html);
+        Assert.Equal(a, Id(b.Get("userfolist.aspx?caozuo=cm&wenjianjia=" + a + "&name=" + Uri.EscapeDataString("照片&视频")), "照片&视频", "w"));
+        Assert.DoesNotContain("照片&视频", b.Html);
         Assert.Equal("", Id(b.Html, "新建文件夹", "w"));
 
         var inner = NewFolder(b, a, "2024");
@@ -91,20 +94,21 @@ public class MemberFilesTests
     public void FileAndFolderInformationIsShown()
     {
         var b = Browser.Member("info", out _);
-        var f = Upload(b, "info.txt");
-        var a = NewFolder(b, "zhu", "docs");
+        var f = Upload(b, "R&D.txt");
+        var a = NewFolder(b, "zhu", "docs&notes");
         b.Get("userfolist.aspx?caozuo=movefile&file=" + f + "&wenjianjia=" + a + "&mulu=zhu");
-        Assert.StartsWith("info.txt<br />.txt文件<br />大小:2KB<br />下载次数:0<br />", b.Get("userfolist.aspx?caozuo=filexinxi&file=" + f));
-        Assert.Equal("docs<br />文件夹<br />共有0文件夹,1文件<br />2KB", b.Get("userfolist.aspx?caozuo=wenjianjiaxinxi&mulu=" + a));
+        Assert.StartsWith("R&amp;D.txt<br />.txt文件<br />大小:2KB<br />下载次数:0<br />", b.Get("userfolist.aspx?caozuo=filexinxi&file=" + f));
+        Assert.Equal("docs&amp;notes<br />文件夹<br />共有0文件夹,1文件<br />2KB", b.Get("userfolist.aspx?caozuo=wenjianjiaxinxi&mulu=" + a));
     }
 
     [Fact]
     public void PublishedLinkIsMailedToAFriend()
     {
         var b = Browser.Member("pub", out _);
-        var f = Upload(b, "share.txt");
+        var f = Upload(b, "share&1.txt");
         var link = Browser.Site + "file.aspx?number=" + f;
-        Assert.Contains("href='" + link + "'", b.Get("dunhuakuang.aspx?caozuo=fabu&file=" + f + "&name=share.txt"));
+        Assert.Contains("href='" + link + "'", b.Get("dunhuakuang.aspx?caozuo=fabu&file=" + f + "&name=" + Uri.EscapeDataString("share&1.txt")));
+        Assert.Contains("你的文件share&amp;1.txt<br />", b.Html);
         Assert.Equal("邮件发送成功", b.Get("user/send_mail.aspx?Address=friend" + f + "@example.com&file=" + f));
         var mails = Browser.Mails().Replace("=\n", "").Replace("=3D", "="); // the body is quoted-printable
         Assert.Contains("friend" + f + "@example.com", mails);

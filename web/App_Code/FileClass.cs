@@ -175,7 +175,7 @@ public class FileClass
             {
                 inviewcode = inviewcode + "<img src=\"" + class1.up.Trim() + "file.aspx?number=" + id.Trim() + "\" style=\"width:expression(width>193?'193px':width)\" /><br />";
             }
-            inviewcode = inviewcode + name.Trim() + "<br />" + type.Trim() + "文件<br />大小:" + size.Trim() + "<br />下载次数:" + liang+"<br />"+uptime;
+            inviewcode = inviewcode + HttpUtility.HtmlEncode(name.Trim()) + "<br />" + type.Trim() + "文件<br />大小:" + size.Trim() + "<br />下载次数:" + liang+"<br />"+uptime;
 
             return inviewcode;
         }

@@ -119,7 +119,7 @@ public class FolderClass
         }
         public string view()
         {
-            string inviewcode =name.Trim()+"<br />文件夹<br />";
+            string inviewcode =HttpUtility.HtmlEncode(name.Trim())+"<br />文件夹<br />";
             inviewcode = inviewcode + "共有" + Foldercount+"文件夹,";
             inviewcode = inviewcode + filecount+"文件<br />" + size;
             return inviewcode;

@@ -164,7 +164,7 @@ public class Network_Network : System.Web.UI.Page
 
         Response.End();
     }
-    private static string jsattr(string s)
+    public static string jsattr(string s)
     {
         return HttpUtility.HtmlEncode(s.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"").Replace("\r", "\\r").Replace("\n", "\\n"));
     }

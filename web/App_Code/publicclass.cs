@@ -117,10 +117,10 @@ public class publicclass
         {
 
             int psi = 0;
-            for (; HttpContext.Current.Request.Url.ToString().IndexOf("/", psi) > 0;
-                psi = HttpContext.Current.Request.Url.ToString().IndexOf("/", psi), psi++) ;
-            /*这个循环用于取url的长度*/
-            return HttpContext.Current.Request.Url.ToString().Remove(psi);
+            for (; HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path).IndexOf("/", psi) > 0;
+                psi = HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path).IndexOf("/", psi), psi++) ;
+            /*这个循环用于取url的长度（不含查询串，其中的/不算）*/
+            return HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path).Remove(psi);
         }
     }
     private string yiwei1(string zifu, int i)

@@ -76,7 +76,7 @@ public partial class gonggong : System.Web.UI.Page
             zong.Style.Add("width", "50%");
             zong.Style.Add("text-align", "left");
             zong.Attributes["class"] = "text2";
-            zong.Text = "<a href='../file.aspx?number=" + sdr.GetValue(0).ToString().Trim() + "'  target ='_blank'>" + sdr.GetValue(1).ToString().Trim() + "[" + sdr.GetValue(0).ToString().Trim() + "]</a>";
+            zong.Text = "<a href='../file.aspx?number=" + sdr.GetValue(0).ToString().Trim() + "'  target ='_blank'>" + HttpUtility.HtmlEncode(sdr.GetValue(1).ToString().Trim()) + "[" + sdr.GetValue(0).ToString().Trim() + "]</a>";
             range = new TableRow();
             range.Style.Add("height", "20px");
 
@@ -102,7 +102,7 @@ public partial class gonggong : System.Web.UI.Page
             zong.Style.Add("width", "10%");
             zong.Style.Add("text-align", "center");
             zong.Attributes["class"] = "text2";
-            zong.Text = "<img src ='images/shanchu.gif' onclick =\"shanchuwenjian('" + class1.jiami(sdr.GetValue(0).ToString().Trim()) + "','" + sdr.GetValue(1).ToString().Trim() + "')\" alt='删除文件' />";
+            zong.Text = "<img src ='images/shanchu.gif' onclick =\"shanchuwenjian('" + class1.jiami(sdr.GetValue(0).ToString().Trim()) + "','" + Network_Network.jsattr(sdr.GetValue(1).ToString().Trim()) + "')\" alt='删除文件' />";
             range.Cells.Add(zong);
 
             Table1.Rows.Add(range);

@@ -23,7 +23,7 @@
         }
         function yidongzhi(id, name) {
             document.getElementById('TextBox1').value = id;
-            document.getElementById('yidongming').innerHTML = name;
+            document.getElementById('yidongming').textContent = name;
             document.getElementById('yidong').style.display = '';
         }
     </script>

@@ -83,7 +83,7 @@ public partial class user_file : System.Web.UI.Page
             row3.Cells.Add(cell3);
            
             cell3 = new TableCell();
-            cell3.Text = dr.GetValue(1).ToString().Trim() + "<img src ='images/shanchu.gif' onclick =\"shanchuwenjianja('" + class1.jiami(dr.GetValue(0).ToString().Trim()) + "','" + dr.GetValue(1).ToString().Trim() + "')\" alt='删除文件夹' />";
+            cell3.Text = HttpUtility.HtmlEncode(dr.GetValue(1).ToString().Trim()) + "<img src ='images/shanchu.gif' onclick =\"shanchuwenjianja('" + class1.jiami(dr.GetValue(0).ToString().Trim()) + "','" + Network_Network.jsattr(dr.GetValue(1).ToString().Trim()) + "')\" alt='删除文件夹' />";
             row3.Cells.Add(cell3);
             Table1.Rows.Add(row3);
 
@@ -120,12 +120,12 @@ public partial class user_file : System.Web.UI.Page
         {
             cell3 = new TableCell();
             cell3.Style.Add("width", "90%");
-            cell3.Text = "<a href='../file.aspx?number=" + drn.GetValue(1).ToString().Trim() + "'  target ='_blank'>" + drn.GetValue(0).ToString().Trim() + "</a><img src ='images/shanchu.gif' onclick =\"shanchuwenjian('" + class1.jiami(drn.GetValue(1).ToString().Trim()) + "','" + drn.GetValue(0).ToString().Trim() + "')\" alt='删除文件' />";
+            cell3.Text = "<a href='../file.aspx?number=" + drn.GetValue(1).ToString().Trim() + "'  target ='_blank'>" + HttpUtility.HtmlEncode(drn.GetValue(0).ToString().Trim()) + "</a><img src ='images/shanchu.gif' onclick =\"shanchuwenjian('" + class1.jiami(drn.GetValue(1).ToString().Trim()) + "','" + Network_Network.jsattr(drn.GetValue(0).ToString().Trim()) + "')\" alt='删除文件' />";
             row3 = new TableRow();
             row3.Cells.Add(cell3);
 
             cell3 = new TableCell();
-            cell3.Text = "<input type='button' onclick =\"yidongzhi('" + class1.jiami(drn.GetValue(1).ToString().Trim()) + "','" + drn.GetValue(0).ToString().Trim() + "')\" value='移动至' style='border-top-style: none; border-right-style: none; border-left-style: none; background-color: transparent; border-bottom-style: none'/>";
+            cell3.Text = "<input type='button' onclick =\"yidongzhi('" + class1.jiami(drn.GetValue(1).ToString().Trim()) + "','" + Network_Network.jsattr(drn.GetValue(0).ToString().Trim()) + "')\" value='移动至' style='border-top-style: none; border-right-style: none; border-left-style: none; background-color: transparent; border-bottom-style: none'/>";
             row3.Cells.Add(cell3);
             Table1.Rows.Add(row3);
         }
@@ -192,7 +192,8 @@ public partial class user_file : System.Web.UI.Page
              mysql = new publicclass.DatabaseAccess(class1.zhong);
             if (mysql.setcommand("select id from [user] where id='" + SqlText(public_id) + "'").HasRows == false)
             {
-                Response.Write("用户名" + public_id + "不存在");
+                Response.Write("用户名" + HttpUtility.HtmlEncode(public_id) + "不存在");
+                mysql.close();
                 Response.End();
                 return;
             }
