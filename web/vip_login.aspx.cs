@@ -13,7 +13,7 @@ public partial class vip_login : System.Web.UI.Page
     {
         
         publicclass.mycookie cookie = new publicclass.mycookie();
-        if (CheckNumber.Text.Trim() != cookie.value("cn").ToString().Trim())
+        if (CheckNumber.Text.Trim() != Helpers.jiaoyanma())
         {
             Helpers.showmessage("校验码不符");
             return;
@@ -35,7 +35,7 @@ public partial class vip_login : System.Web.UI.Page
     protected void zhuce_zhuce_Click(object sender, EventArgs e)
     {
         publicclass.mycookie cookie = new publicclass.mycookie();
-        if (CheckNumber.Text.Trim() != cookie.value("cn").ToString().Trim())
+        if (CheckNumber.Text.Trim() != Helpers.jiaoyanma())
         {
             Helpers.showmessage("校验码不符");
             return;
@@ -62,7 +62,7 @@ public partial class vip_login : System.Web.UI.Page
     protected void Button2_Click(object sender, EventArgs e)
     {
         publicclass.mycookie cookie = new publicclass.mycookie();
-        if (CheckNumber.Text.Trim() != cookie.value("cn").ToString().Trim())
+        if (CheckNumber.Text.Trim() != Helpers.jiaoyanma())
         {
             Helpers.showmessage("校验码不符");
             return;

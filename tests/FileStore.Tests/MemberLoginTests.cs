@@ -39,8 +39,12 @@ public class MemberLoginTests
         var id = new Browser().Register("login");
         var browser = new Browser();
         browser.Get("vip-login.aspx");
-        browser.Post(null, "CheckNumber", browser.CheckNumber(), "username", id, "password", "wrong", "Button7", "登录");
+        var number = browser.CheckNumber();
+        browser.Post(null, "CheckNumber", number, "username", id, "password", "wrong", "Button7", "登录");
         Assert.Contains("帐号或密码错误", browser.Html);
+        // a check number is good for one try: sent again, it is refused
+        browser.Post(null, "CheckNumber", number, "username", id, "password", "wrong", "Button7", "登录");
+        Assert.Contains("校验码不符", browser.Html);
         Assert.Equal("", browser.CookieValue("userid"));
         browser.Post(null, "CheckNumber", browser.CheckNumber(), "username", id, "password", Browser.Password, "Button7", "登录");
         Assert.EndsWith("/vip-up.aspx", browser.Response.RequestMessage.RequestUri.AbsolutePath);

@@ -545,6 +545,15 @@ public class publicclass
     {
         return "<iframe src=\"http://www.update.example/n-save/banbeng.aspx?number=20090101\" allowTransparency=\"true\"  width =\"300px\" height =\"22px\" frameborder=\"0\" scrolling=\"no\"></iframe>";
     }
+    /// <summary>
+    /// 取出会话中的校验码并使其作废，没有时返回null
+    /// </summary>
+    public string jiaoyanma()
+    {
+        string cn = HttpContext.Current.Session["cn"] as string;
+        HttpContext.Current.Session.Remove("cn");
+        return cn;
+    }
     public void input_check()
     {
         // the URL-encoded text of the form and query string, as ASP.NET's Request.Form.ToString() gives it

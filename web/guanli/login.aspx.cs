@@ -19,7 +19,7 @@ public partial class guanli_login : System.Web.UI.Page
         publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
         publicclass.mycookie mycookie = new publicclass.mycookie();
 
-        if (CheckNumber.Text.Trim() != mycookie.value("cn").ToString().Trim())
+        if (CheckNumber.Text.Trim() != class1.jiaoyanma())
         {
             class1.showmessage("校验码不符");
             return;

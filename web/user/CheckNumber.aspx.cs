@@ -33,12 +33,14 @@ public partial class user_CheckNumber : System.Web.UI.Page
             Code = c.ToString().Trim() + "-" + d.ToString().Trim() + "=";
             publicclass.mycookie mc = new publicclass.mycookie();
             mc.addcookie("cn",(c - d).ToString().Trim());
+            Session["cn"] = (c - d).ToString().Trim();
         }
         else
         {
             Code = c.ToString().Trim() + "+" + d.ToString().Trim() + "=";
             publicclass.mycookie mc = new publicclass.mycookie();
             mc.addcookie("cn", (c + d).ToString().Trim());
+            Session["cn"] = (c + d).ToString().Trim();
         }
 
 
