@@ -95,7 +95,10 @@ public class AdminTests
         Assert.Contains("效果，价格，有效期，必须是数字", admin.Html);
         var number = AddItem(admin, name);
         Assert.NotEqual("", number);
+        // a delete link without the page's token, as another site could make, deletes nothing
         admin.Get("guanli/item.aspx?caozuo=shanchu&number=" + number);
+        Assert.Contains(name, admin.Html);
+        admin.Get("guanli/" + Regex.Match(admin.Html, "item.aspx\\?caozuo=shanchu&number=" + number + "&token=\\w+").Value);
         Assert.DoesNotContain(name, admin.Html);
     }
 

@@ -27,7 +27,10 @@ public partial class guanli_item : System.Web.UI.Page
         }
         mysql.close();
 
-        if (Request.QueryString["caozuo"] == "shanchu")
+        // 删除链接带有本会话的令牌，别的网站发来的请求不能删除
+        if (Session["token"] == null)
+            Session["token"] = Guid.NewGuid().ToString("N");
+        if (Request.QueryString["caozuo"] == "shanchu" && Request.QueryString["token"] == (string)Session["token"])
         {
             mysql.setcommand("DELETE FROM [item] WHERE number='" + SqlText(Request.QueryString["number"]) + "'");
             Response.Redirect("item.aspx");
@@ -83,7 +86,7 @@ public partial class guanli_item : System.Web.UI.Page
             rongqi.InnerHtml += dr.GetValue(3).ToString().Trim() + "MB<br />";
             rongqi.InnerHtml += "价格:" + dr.GetValue(4).ToString().Trim() + "元|";
             rongqi.InnerHtml += "有效期:" + dr.GetValue(5).ToString().Trim() + "天<br />";
-            rongqi.InnerHtml += "<a href=\"item.aspx?caozuo=shanchu&number=" + dr.GetValue(0).ToString().Trim() + "\">删除</a>";
+            rongqi.InnerHtml += "<a href=\"item.aspx?caozuo=shanchu&number=" + dr.GetValue(0).ToString().Trim() + "&token=" + Session["token"] + "\">删除</a>";
             rongqi.InnerHtml += "</li>";
         }
         mysql.close();
