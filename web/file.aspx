@@ -1,4 +1,4 @@
-<%@ Page Language="C#" AutoEventWireup="true" CodeFile="file.aspx.cs" Inherits="FileDownloadPage" %>
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="file.aspx.cs" Inherits="FileDownloadPage" ViewStateEncryptionMode="Always" %>
 <!DOCTYPE html>
 <html>
 <head runat="server">

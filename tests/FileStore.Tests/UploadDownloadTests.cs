@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -57,6 +58,9 @@ public class UploadDownloadTests
         var other = new Browser();
         other.Get("file.aspx?number=" + id);
         Assert.Contains("name=\"TextBox1\"", other.Html);
+        // the page's view state keeps the stored password from the visitor
+        var state = Convert.FromBase64String(Regex.Match(other.Html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value);
+        Assert.DoesNotContain(new publicclass().jiami("open123"), Encoding.ASCII.GetString(state));
         other.Post(null, "TextBox1", "wrong1", "Button1", "下载");
         Assert.Contains("下载密码错误，请输入正确的密码", other.Html);
         Assert.Matches("id=\"td1\"[^>]*style=\"border:#ff0000 thin solid", other.Html);
