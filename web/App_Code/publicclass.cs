@@ -674,7 +674,7 @@ public class publicclass
         public void addcookie(string item, string value)
         {
             string bb1 = HttpUtility.UrlEncode(value + "李明").Trim();
-            string bb2 = FormsAuthentication.HashPasswordForStoringInConfigFile(bb1, "MD5");
+            string bb2 = qianming(bb1);
 
             if (HttpContext.Current.Request.Cookies[class1.jiami(item)] != null)
             {
@@ -700,7 +700,7 @@ public class publicclass
                 HttpContext.Current.Response.End();
             }
             string md5 = HttpUtility.UrlDecode(class1.jiemi(HttpContext.Current.Request.Cookies[class1.jiami(item)]["md5"]));
-            if (FormsAuthentication.HashPasswordForStoringInConfigFile(HttpUtility.UrlEncode(returnstring + "李明").Trim(), "MD5") != md5)
+            if (qianming(HttpUtility.UrlEncode(returnstring + "李明").Trim()) != md5)
             {
                 HttpContext.Current.Response.Clear();
                 HttpContext.Current.Response.Write("MD5校验失败,您须要重新登录");
@@ -708,6 +708,12 @@ public class publicclass
             }
 
             return returnstring;
+        }
+        // 用站点密钥(Web.config的cookiekey)算的HMAC，没有密钥的人算不出
+        private string qianming(string s)
+        {
+            System.Security.Cryptography.HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["cookiekey"]));
+            return BitConverter.ToString(hmac.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "");
         }
         #endregion
     }
@@ -829,7 +835,7 @@ public class userclass
         // the important part -- configuring the SMTP client
         SmtpClient client = new SmtpClient();
         client.UseDefaultCredentials = false;
-        client.Credentials = new System.Net.NetworkCredential("user", "SMTP_PASSWORD");  //提供SMTP的用户名与密码
+        client.Credentials = new System.Net.NetworkCredential(ConfigurationManager.AppSettings["smtpuser"], ConfigurationManager.AppSettings["smtppassword"]);  //SMTP的用户名与密码在Web.config中
         client.DeliveryMethod = SmtpDeliveryMethod.Network;
         // send it....     
         client.Send(mymessage);

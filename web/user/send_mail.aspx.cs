@@ -57,7 +57,7 @@ public partial class user_send_mail : System.Web.UI.Page
             mm.Priority = MailPriority.Normal;
             SmtpClient client = new SmtpClient();
             client.UseDefaultCredentials = false;
-            client.Credentials = new NetworkCredential("file", "SMTP_PASSWORD");
+            client.Credentials = new NetworkCredential(System.Configuration.ConfigurationManager.AppSettings["smtpfile"], System.Configuration.ConfigurationManager.AppSettings["smtppassword"]);
             client.DeliveryMethod = SmtpDeliveryMethod.Network;
             client.Send(mm);
             mm.Dispose();
