@@ -24,7 +24,7 @@ public partial class dunhuakuang : System.Web.UI.Page
 
         //关闭程序结束
 
-        string caozuo = Request["caozuo"].ToString();
+        string caozuo = Convert.ToString(Request["caozuo"]);
 
         //新建文件夹1
         if (caozuo == "xinjian")

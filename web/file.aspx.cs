@@ -57,7 +57,7 @@ public partial class FileDownloadPage : System.Web.UI.Page
             }
             if (Cache[number.Trim()] != null)
             {
-                f = (FileClass.fileinfo)Cache[number];
+                f = (FileClass.fileinfo)Cache[number.Trim()];
             }
             else
             {

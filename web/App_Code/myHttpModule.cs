@@ -112,8 +112,8 @@ public class myHttpModule : IHttpModule
                 if ((byteLength = workerRequest.ReadEntityBody(bs, byteLength)) == 0 && jinduinfo.il < jinduinfo.maxl)
                     return;
             }
-            /* 存储流 */
-            End = lianjiebyte(End, bs);
+            /* 存储流（只存本次读到的字节） */
+            End = lianjiebyte(End, subbyte(bs, 0, byteLength));
             s = System.Text.Encoding.ASCII.GetString(End);
             jinduinfo.il = jinduinfo.il + byteLength;
             if (m_Id == null && s.IndexOf("name=\"UploadID\"\r\n\r\n") <= s.Length - 55 && s.IndexOf("name=\"UploadID\"\r\n\r\n") != -1)

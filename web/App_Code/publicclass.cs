@@ -65,7 +65,7 @@ public class publicclass
                 xmlRead = new XmlNodeReader(xmlNode[count]);
                 if (xmlRead.Read())
                 {
-                    ii = int.Parse(xmlRead.GetAttribute("maxRequestLength"));
+                    ii = int.Parse(xmlRead.GetAttribute("maxRequestLength") ?? "4096");//没有写时为ASP.NET的默认值4096KB
                 }
             }
             return ii;
@@ -502,7 +502,8 @@ public class publicclass
 
         a = a.ToLower();
         string s = ".gif.jpg.png.swf.bmp";
-        if (s.IndexOf(a) != -1)
+        a = a + ".";//整个扩展名相符才算
+        if ((s + ".").IndexOf(a) != -1)
         {
             return "image.gif";
         }
@@ -510,13 +511,13 @@ public class publicclass
         s = s + ".mp1.mp2.mp3.wma.wav.ogg.mp4.m4a.aac.aa.ape.m3u.flac.cue.cda.kec";
         //音频
 
-        if (s.IndexOf(a) != -1)
+        if ((s + ".").IndexOf(a) != -1)
         {
             return "mp3.gif";
         }
         s = ".rar.zip.cab.arj.lzh.ace.7z.tar.gzip.uue.bz2.jar.iso.z";
         //压缩包
-        if (s.IndexOf(a) != -1)
+        if ((s + ".").IndexOf(a) != -1)
         {
             return "rar.gif";
 
@@ -531,7 +532,7 @@ public class publicclass
         s = s + ".amv.au.acc.ac3.dsa.dsm.dts.dsv.dss.mp2.m1v.m2v.ogg.pmp.smk.bik.vg2.ivf.vp6.d2v.mod.m2p.vid.pmp2.act.mis.amv.dsm.pmp.csf";
         s = s + ".flic.fli.flc";
         s = s + ".asx.m3u.pls.wvx.wax.wmx.mpcpl.smpl";
-        if (s.IndexOf(a) != -1)
+        if ((s + ".").IndexOf(a) != -1)
         {
             return "vidio.gif";
         }
@@ -691,8 +692,8 @@ public class publicclass
                 return "";
             }
             string returnstring = HttpUtility.UrlDecode(class1.jiemi(HttpContext.Current.Request.Cookies[class1.jiami(item)]["value"]));
-            if (returnstring.IndexOf("+") >= 0 || returnstring.IndexOf("%3c") >= 0
-            || returnstring.IndexOf("%3e") >= 0 || returnstring.IndexOf("%3b") >= 0
+            if (returnstring.IndexOf(" ") >= 0 || returnstring.IndexOf("<") >= 0
+            || returnstring.IndexOf(">") >= 0 || returnstring.IndexOf(";") >= 0
             || returnstring.IndexOf("'") >= 0)
             {
                 HttpContext.Current.Response.Clear();
@@ -786,7 +787,7 @@ public class userclass
             {
                 data12.setcommand("update [user] set type=@type where id=@id",
                     new SqlParameter("@type", type.Trim()),
-                    new SqlParameter("@id", userid));
+                    new SqlParameter("@id", userid.Trim()));
                 if (login == true)
                 {
                     publicclass.mycookie wer1 = new publicclass.mycookie();

@@ -134,6 +134,7 @@ public partial class guanli_guanliyuan : System.Web.UI.Page
         userclass userclass1 = new userclass();
         string s = userclass1.Update_usertype(class1.jiemi(DropDownList1.SelectedValue), "");
         if (s == null) { class1.showmessage("解除权限成功"); }
+        else { class1.showmessage(s); }
         LoadAdminDropDown();
 
     }

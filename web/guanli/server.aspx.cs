@@ -129,7 +129,7 @@ public partial class guanli_server : System.Web.UI.Page
                              reader1 = new XmlNodeReader(nodeList[num]);
                             if (reader1.Read())
                             {
-                                TextBox1.Text = ((int.Parse(reader1.GetAttribute("maxRequestLength")) / 1024).ToString().Trim());
+                                TextBox1.Text = ((int.Parse(reader1.GetAttribute("maxRequestLength") ?? "4096") / 1024).ToString().Trim());
                                 TextBox2.Text = ((int.Parse(reader1.GetAttribute("executionTimeout")) / 60).ToString().Trim());
                             }
                        }
