@@ -63,8 +63,8 @@ public class Network_Network : System.Web.UI.Page
             {
                 Response.Write("<li onmousedown=\"xuanzhong.speak(this,'N" + jsattr(get.GetValue(0).ToString().Trim()) + "','" + jsattr(get.GetValue(1).ToString().Trim()) + "','N');window.event.cancelBubble=true;\" ondblclick=\"folderpath.open('N" + jsattr(get.GetValue(0).ToString().Trim()) + "','" + jsattr(get.GetValue(1).ToString().Trim()) + "');\"><img src='ico/Network.gif' width ='37px' height ='36px' alt='双击进入局域网'/><br />" + HttpUtility.HtmlEncode(get.GetValue(1).ToString().Trim()) + "</li>");
             }
-            Response.End();
             sql.close();
+            Response.End();
             return;
         }
 
@@ -85,8 +85,8 @@ public class Network_Network : System.Web.UI.Page
             {
                 Response.Write("<li onmousedown=\"xuanzhong.speak(this,'" + jsattr(get.GetValue(0).ToString().Trim()) + "','" + jsattr(get.GetValue(1).ToString().Trim()) + "','NFD');window.event.cancelBubble=true;\" ondblclick=\"folderpath.open('" + jsattr(get.GetValue(0).ToString().Trim()) + "','" + jsattr(get.GetValue(1).ToString().Trim()) + "');\"><img src='ico/Network_folder.gif' width ='40px' height ='36px' alt='双击进入文件夹'/><br />" + HttpUtility.HtmlEncode(get.GetValue(1).ToString().Trim()) + "</li>");
             }
-            Response.End();
             sql.close();
+            Response.End();
             return;
         }
 

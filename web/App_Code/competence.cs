@@ -34,6 +34,7 @@ public class competence
             HttpContext.Current.Response.End();
             return false;
         }
+        sql1.close();
         return true;
     }
     public bool folder(string userid,string folder,string type)
@@ -49,6 +50,7 @@ public class competence
             HttpContext.Current.Response.End();
             return false;
         }
+        sql1.close();
 
         return true; 
 
@@ -66,6 +68,7 @@ public class competence
             HttpContext.Current.Response.End();
             return false;
         }
+        sql1.close();
 
         return true; 
     }

@@ -839,7 +839,8 @@ public class userclass
         client.Credentials = new System.Net.NetworkCredential(ConfigurationManager.AppSettings["smtpuser"], ConfigurationManager.AppSettings["smtppassword"]);  //SMTP的用户名与密码在Web.config中
         client.DeliveryMethod = SmtpDeliveryMethod.Network;
         // send it....     
-        client.Send(mymessage);
+        try { client.Send(mymessage); }
+        catch { data12.close(); throw; }
         // clean up
         mymessage.Dispose();
 

@@ -26,6 +26,7 @@ public partial class gonggong : System.Web.UI.Page
         if (!mysql1.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie1.value("userid")) + "'").HasRows)
         {
             Response.Write("管理员信息不正确");
+            mysql1.close();
             Response.End();
         }
         mysql1.close();

@@ -27,6 +27,7 @@ public partial class guanli_guanliyuan : System.Web.UI.Page
         if (!mysql1.setcommand("select id from [user] where type='administrators' and id='" + SqlText(mycookie1.value("userid")) + "'").HasRows)
         {
             Response.Write("管理员信息不正确");
+            mysql1.close();
             Response.End();
         }
         mysql1.close();

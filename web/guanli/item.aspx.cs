@@ -23,6 +23,7 @@ public partial class guanli_item : System.Web.UI.Page
         if (mysql.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie.value("userid")) + "'").HasRows == false)
         {
             Response.Write("管理员信息不正确");
+            mysql.close();
             Response.End();
         }
         mysql.close();
@@ -33,6 +34,7 @@ public partial class guanli_item : System.Web.UI.Page
         if (Request.QueryString["caozuo"] == "shanchu" && Request.QueryString["token"] == (string)Session["token"])
         {
             mysql.setcommand("DELETE FROM [item] WHERE number='" + SqlText(Request.QueryString["number"]) + "'");
+            mysql.close();
             Response.Redirect("item.aspx");
         }
 
@@ -66,8 +68,8 @@ public partial class guanli_item : System.Web.UI.Page
         if (dr.Read())
         {
             class1.showmessage("添加成功");
-            mysql.close();
         }
+        mysql.close();
         LoadItems();
     }
     protected void LoadItems()

@@ -174,6 +174,7 @@ public partial class user_file : System.Web.UI.Page
         if (mysql.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie.value("userid")) + "'").HasRows == false)
         {
             Response.Write("管理员信息不正确");
+            mysql.close();
             Response.End();
         }
         mysql.close();

@@ -70,6 +70,8 @@ public partial class user_CheckNumber : System.Web.UI.Page
         Response.BinaryWrite(m.ToArray());
         g.Dispose();
         b.Dispose();
+        F.Dispose();
+        SB.Dispose();
         Response.End();
     }
 }

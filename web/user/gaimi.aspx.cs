@@ -44,5 +44,6 @@ public partial class gaimi : System.Web.UI.Page
         {
             class1.showmessage(dr.GetValue(0).ToString().Trim());
         }
+        sql.close();
     }
 }

@@ -59,7 +59,8 @@ public partial class user_send_mail : System.Web.UI.Page
             client.UseDefaultCredentials = false;
             client.Credentials = new NetworkCredential(System.Configuration.ConfigurationManager.AppSettings["smtpfile"], System.Configuration.ConfigurationManager.AppSettings["smtppassword"]);
             client.DeliveryMethod = SmtpDeliveryMethod.Network;
-            client.Send(mm);
+            try { client.Send(mm); }
+            catch { mm.Dispose(); sql.close(); throw; }
             mm.Dispose();
             sql.close();
 

@@ -33,6 +33,7 @@ public partial class user_user_item : System.Web.UI.Page
             {
                 sql = new publicclass.mysql(class1.zhong);
                 sql.setcommand("[use_item] '" + number + "'");
+                sql.close();
             }
             Response.Redirect("user_item.aspx");
         }
