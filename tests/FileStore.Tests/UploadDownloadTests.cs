@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Xunit;
 
 // up.aspx (visitors' upload) and file.aspx (download by number).
@@ -100,6 +103,37 @@ public class UploadDownloadTests
         Assert.Equal("", new Browser().Get(progress));
         browser.Upload(null, "progress.txt", Bytes(4000), "TextBox3", "", "Upload", "上传");
         Assert.Equal("100% 上传完成，已转入服务端处理请稍候", new Browser().Get(progress));
+    }
+
+    [Fact]
+    public void UpAspxShowsTheDefaultLimitWhenWebConfigLeavesItOut()
+    {
+        // A new web.config restarts the site and a request in the restart may hang: each request gets 10 s, and the
+        // limit counts once three requests in a row, a second apart, have shown it (for up to a minute).
+        Func<string> limit = () =>
+        {
+            var shown = new List<string>();
+            for (int i = 0; i < 60 && (shown.Count < 3 || shown.Skip(shown.Count - 3).Distinct().Count() > 1); i++, Thread.Sleep(1000))
+            {
+                var browser = new Browser();
+                browser.Http.Timeout = TimeSpan.FromSeconds(10);
+                try { browser.Get("up.aspx"); } catch (AggregateException) { continue; }
+                shown.Add(Regex.Match(browser.Html, "id=\"maxl\">([^<]*)<").Groups[1].Value);
+            }
+            return shown.LastOrDefault();
+        };
+        var config = Browser.Run("site/web.config");
+        var original = File.ReadAllText(config);
+        File.WriteAllText(config, Regex.Replace(original, "maxRequestLength=\"\\d+\" ", ""));
+        try
+        {
+            Assert.Equal("4MB", limit()); // ASP.NET's own default, 4096 KB
+        }
+        finally
+        {
+            File.WriteAllText(config, original);
+            Assert.Equal("10MB", limit());
+        }
     }
 
     [Fact]
