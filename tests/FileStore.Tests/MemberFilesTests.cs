@@ -42,6 +42,8 @@ public class MemberFilesTests
         Assert.NotEqual("", id);
         Assert.Contains("document.getElementById('file').value='" + id + "';xiazai.submit();", b.Html);
         Assert.Contains("空间已用：0.5M/100M", b.Get("userfolist.aspx?caozuo=rongliang"));
+        // a refused extension is matched whole: .c is taken, though refused ones begin with it
+        Assert.NotEqual("", Upload(b, "main.c"));
     }
 
     [Fact]

@@ -37,7 +37,7 @@ public class FileClass
         string fileinfo = DateTime.Now.ToString("yyyyMMddHHmmssfff") + "_" + userid.Trim() + FileExtension; //文件名
 
 
-        if (class1.ExtenName.IndexOf(FileExtension) >= 0)
+        if ((class1.ExtenName + ".").IndexOf(FileExtension + ".") >= 0)//整个扩展名相符才算
         {
             class1.showmessage("无法支持" + FileExtension + "文件");
             return null;
