@@ -116,11 +116,12 @@ public class publicclass
         get
         {
 
+            string url = HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path);//不含查询串，其中的/不算
             int psi = 0;
-            for (; HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path).IndexOf("/", psi) > 0;
-                psi = HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path).IndexOf("/", psi), psi++) ;
-            /*这个循环用于取url的长度（不含查询串，其中的/不算）*/
-            return HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path).Remove(psi);
+            for (; url.IndexOf("/", psi) > 0;
+                psi = url.IndexOf("/", psi), psi++) ;
+            /*这个循环用于取url的长度*/
+            return url.Remove(psi);
         }
     }
     private string yiwei1(string zifu, int i)
