@@ -87,7 +87,7 @@ public partial class FileDownloadPage : System.Web.UI.Page
             }
             if (Helpers.type(Label4.Text.Trim()) == "image.gif" && mima == "")
             {
-                publicclass.DatabaseAccess sql = new publicclass.DatabaseAccess(Helpers.zhong);
+                publicclass.mysql sql = new publicclass.mysql(Helpers.zhong);
                 sql.setcommand("EXEC [read_file] '" + Label1.Text.Trim().Replace("'", "''") + "','" + Request.UserHostAddress.Trim().Replace("'", "''") + "'");
                 sql.close();
                 responfile(false);
@@ -171,7 +171,7 @@ public partial class FileDownloadPage : System.Web.UI.Page
             }
             else
             {
-                publicclass.DatabaseAccess sql = new publicclass.DatabaseAccess(Helpers.zhong);
+                publicclass.mysql sql = new publicclass.mysql(Helpers.zhong);
                 sql.setcommand("EXEC [read_file] '" + Label1.Text.Trim().Replace("'", "''") + "','" + Request.UserHostAddress.Trim().Replace("'", "''") + "'");
                 sql.close();
             }

@@ -25,7 +25,7 @@ public partial class FolderListPage : System.Web.UI.Page
         Response.Cache.SetNoStore();
 
         //关闭程序结束
-        publicclass.DatabaseAccess sql = new publicclass.DatabaseAccess(Helpers.zhong);
+        publicclass.mysql sql = new publicclass.mysql(Helpers.zhong);
         publicclass.mycookie user = new publicclass.mycookie();
         userid = user.value("userid");
         FileClass file=new FileClass();
@@ -92,7 +92,7 @@ public partial class FolderListPage : System.Web.UI.Page
     {
         Response.Clear();
         Response.Write("<li onmousedown=\"xuanzhong.speak(this,'回收站','0000','h');xinxi.innerHTML='拖入回收站删除<br />删除后不能恢复';window.event.cancelBubble=true;\" onmouseup =\"tuodong.style.display='none';d();\"><img src='ico/huishouzhan.gif' width ='28px' height ='36px' alt='拖入回收站，删除文件'/><br />回收站</li>");
-        publicclass.DatabaseAccess sql = new publicclass.DatabaseAccess(Helpers.zhong);
+        publicclass.mysql sql = new publicclass.mysql(Helpers.zhong);
         SqlDataReader dr = null;
         if (mulu.Trim() != "zhu")
         {
@@ -192,7 +192,7 @@ public partial class FolderListPage : System.Web.UI.Page
     //空间
     protected void rongliang()
     {
-        publicclass.DatabaseAccess sql = new publicclass.DatabaseAccess(Helpers.zhong);
+        publicclass.mysql sql = new publicclass.mysql(Helpers.zhong);
         SqlDataReader dr = null;
         dr = sql.setcommand("EXEC rongliang '" + userid.Trim().Replace("'", "''") + "'");
         if (dr.Read())

@@ -618,10 +618,6 @@ public class publicclass
             }
         }
     }
-    public class DatabaseAccess : mysql
-    {
-        public DatabaseAccess(string conn) : base(conn) { }
-    }
     public class biaoji //用于提取数据库中数据
     {
         private string yuanchuan;

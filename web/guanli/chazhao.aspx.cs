@@ -31,7 +31,7 @@ public partial class chazhao : System.Web.UI.Page
 
     protected void LoadSearchResults()
     {
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         SqlDataReader sdr = null;
         sdr = mysql1.setcommand("EXEC [chazhao_id] '" + SqlText(TextBox1.Text) + "'");
         Table1.Rows.Clear();
@@ -82,7 +82,7 @@ range = new TableRow();
     protected void Button4_Click(object sender, EventArgs e)
     {
 
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         SqlDataReader sdr = null;
 
         sdr = mysql1.setcommand("select dizhi from [file] where id='" + SqlText(class1.jiemi(TextBox3.Text)) + "'");
@@ -109,7 +109,7 @@ range = new TableRow();
 
 
         publicclass.mycookie mycookie1 = new publicclass.mycookie();
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         if (!mysql1.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie1.value("userid")) + "'").HasRows)
         {
             Response.Write("管理员信息不正确");

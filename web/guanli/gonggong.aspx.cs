@@ -22,7 +22,7 @@ public partial class gonggong : System.Web.UI.Page
         Response.CacheControl = "no-cache";
         Response.Cache.SetNoStore();
         publicclass.mycookie mycookie1 = new publicclass.mycookie();
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         if (!mysql1.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie1.value("userid")) + "'").HasRows)
         {
             Response.Write("管理员信息不正确");
@@ -58,7 +58,7 @@ public partial class gonggong : System.Web.UI.Page
     protected void LoadFileList()
     {
 
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         SqlDataReader sdr = null;
 
         sdr = mysql1.setcommand("EXEC [guanli_gonggong] '" + SqlText(q) + "'");
@@ -115,7 +115,7 @@ public partial class gonggong : System.Web.UI.Page
     protected void Button4_Click(object sender, EventArgs e)
     {
 
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         SqlDataReader sdr = null;
 
         sdr = mysql1.setcommand("select dizhi from [file] where id='" + SqlText(class1.jiemi(TextBox3.Text)) + "'");

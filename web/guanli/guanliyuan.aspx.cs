@@ -23,7 +23,7 @@ public partial class guanli_guanliyuan : System.Web.UI.Page
         Response.CacheControl = "no-cache";
         Response.Cache.SetNoStore();
         publicclass.mycookie mycookie1 = new publicclass.mycookie();
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         if (!mysql1.setcommand("select id from [user] where type='administrators' and id='" + SqlText(mycookie1.value("userid")) + "'").HasRows)
         {
             Response.Write("管理员信息不正确");
@@ -113,7 +113,7 @@ public partial class guanli_guanliyuan : System.Web.UI.Page
     protected void LoadAdminDropDown()
     {
 
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         SqlDataReader sdr1 = null;
          ListItem item1 = null;
         

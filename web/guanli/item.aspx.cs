@@ -19,7 +19,7 @@ public partial class guanli_item : System.Web.UI.Page
     {
         class1.input_check();
         publicclass.mycookie mycookie = new publicclass.mycookie();
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         if (mysql.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie.value("userid")) + "'").HasRows == false)
         {
             Response.Write("管理员信息不正确");
@@ -62,7 +62,7 @@ public partial class guanli_item : System.Web.UI.Page
         }
 
 
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         SqlDataReader dr = null;
         dr = mysql.setcommand("[add_item] '" + SqlText(name.Text.Trim()) + "','" + SqlText(UsageList.Text.Trim()) + "','" + SqlText(EffectBox.Text.Trim()) + "'," + jiage.Text.Trim() + "," + ValidityBox.Text.Trim());
         if (dr.Read())
@@ -75,7 +75,7 @@ public partial class guanli_item : System.Web.UI.Page
     protected void LoadItems()
     {
         rongqi.InnerHtml = "";
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
 
         SqlDataReader dr = null;
         dr = mysql.setcommand("select * from [item]");

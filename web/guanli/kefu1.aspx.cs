@@ -19,7 +19,7 @@ public partial class guanli_kefu1 : System.Web.UI.Page
     {
         class1.input_check();
         publicclass.mycookie mycookie = new publicclass.mycookie();
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         if (mysql.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie.value("userid")) + "'").HasRows == false)
         {
             Response.Write("管理员信息不正确");
@@ -33,7 +33,7 @@ public partial class guanli_kefu1 : System.Web.UI.Page
     protected void LoadKefuNumbers()
     {
         Label1.Text = DropDownList1.SelectedValue;
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         SqlDataReader dr = null;
         dr = mysql.setcommand("select number from [kefu] where type='" + SqlText(DropDownList1.SelectedValue.Trim()) + "'");
         DropDownList2.Items.Clear();
@@ -49,7 +49,7 @@ public partial class guanli_kefu1 : System.Web.UI.Page
     }
     protected void Button1_Click(object sender, EventArgs e)
     {
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         SqlDataReader dr = null;
         if (RadioButton1.Checked)
         {

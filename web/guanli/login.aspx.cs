@@ -16,7 +16,7 @@ public partial class guanli_login : System.Web.UI.Page
     }
     protected void Button1_Click(object sender, EventArgs e)
     {
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         publicclass.mycookie mycookie = new publicclass.mycookie();
 
         if (CheckNumber.Text.Trim() != class1.jiaoyanma())
@@ -59,7 +59,7 @@ public partial class guanli_login : System.Web.UI.Page
         {
 
 
-            publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+            publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
             SqlDataReader dr = null;
             dr = mysql.setcommand("select id from [user] where type='administrators'"); 
             if (dr.Read() == false)

@@ -140,7 +140,7 @@ public partial class guanli_server : System.Web.UI.Page
 
           }
         publicclass.mycookie mycookie = new publicclass.mycookie();
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         if (mysql.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie.value("userid")) + "'").HasRows == false)
         {
             Response.Write("管理员信息不正确");

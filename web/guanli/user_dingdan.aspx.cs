@@ -18,7 +18,7 @@ public partial class user_dingdan : System.Web.UI.Page
         class1.input_check();
 
         publicclass.mycookie mycookie1 = new publicclass.mycookie();
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         if (!mysql1.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie1.value("userid")) + "'").HasRows)
         {
             Response.Write("管理员信息不正确");
@@ -51,7 +51,7 @@ public partial class user_dingdan : System.Web.UI.Page
 
         LinkButton button1 = new LinkButton();
 
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
 
         SqlDataReader sdr1 = mysql1.setcommand("select number,fu_dingdan,zuoyong,xiaoguo,youxiaoqi from [user_item] where " + SqlName(DropDownList1.SelectedValue.Trim()) + "='" + SqlText(tiaojian.Text.Trim()) + "' order by fu_dingdan");
 
@@ -125,7 +125,7 @@ public partial class user_dingdan : System.Web.UI.Page
     protected void LinkButton1_Click(object sender, EventArgs e)
     {
         string s = ((LinkButton)sender).ToolTip.Trim();
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         mysql1.setcommand("update [user_item] set fu_dingdan=getdate() where number='" + SqlText(s) + "'");
         mysql1.close();
 

@@ -69,7 +69,7 @@ public partial class user_file : System.Web.UI.Page
         Table1.Rows.Add(gonghang);
 
         //加载用户文件夹
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
 
         SqlDataReader dr = null;
         dr = mysql.setcommand("select id,name from wenjianjia where owner='" + SqlText(public_id) + "'");
@@ -112,7 +112,7 @@ public partial class user_file : System.Web.UI.Page
         TableCell cell3 = new TableCell();          
         TableRow row3 = new TableRow();   
 
-        publicclass.DatabaseAccess mysqln = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysqln = new publicclass.mysql(class1.zhong);
         SqlDataReader drn = null;
         drn = mysqln.setcommand(comm);
 
@@ -138,7 +138,7 @@ public partial class user_file : System.Web.UI.Page
     protected void rf_rongliang()
     {
                 //加载用户容量
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
 
         SqlDataReader dr = null;
         dr = mysql.setcommand("EXEC rongliang '" + SqlText(public_id) + "'");
@@ -170,7 +170,7 @@ public partial class user_file : System.Web.UI.Page
 
 
         publicclass.mycookie mycookie = new publicclass.mycookie();
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         if (mysql.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie.value("userid")) + "'").HasRows == false)
         {
             Response.Write("管理员信息不正确");
@@ -190,7 +190,7 @@ public partial class user_file : System.Web.UI.Page
                 public_id = Request["q1"];
             }
             //用户检测
-             mysql = new publicclass.DatabaseAccess(class1.zhong);
+             mysql = new publicclass.mysql(class1.zhong);
             if (mysql.setcommand("select id from [user] where id='" + SqlText(public_id) + "'").HasRows == false)
             {
                 Response.Write("用户名" + HttpUtility.HtmlEncode(public_id) + "不存在");
@@ -207,7 +207,7 @@ public partial class user_file : System.Web.UI.Page
     }
     protected void Button1_Click(object sender, EventArgs e)
     {
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         SqlDataReader dr = null;
         dr = mysql.setcommand("EXEC [yidong] '" + SqlText(class1.jiemi(TextBox1.Text)) + "','" + SqlText(class1.jiemi(DropDownList1.SelectedValue)) + "'");
         if (dr.Read())
@@ -220,7 +220,7 @@ public partial class user_file : System.Web.UI.Page
     }
     protected void Button2_Click(object sender, EventArgs e)
     {
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         mysql.setcommand("EXEC [xinjian_wenjianjia] '" + SqlText(xinjian_name.Text) + "','" + SqlText(public_id) + "'");
         mysql.close();
         LoadFolders();
@@ -228,14 +228,14 @@ public partial class user_file : System.Web.UI.Page
     }
     protected void Button3_Click(object sender, EventArgs e)
     {
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         mysql.setcommand("EXEC [shanchuwenjianjia] '" + SqlText(class1.jiemi(TextBox2.Text)) + "'");
         mysql.close();
         LoadFolders();
     }
     protected void Button4_Click(object sender, EventArgs e)
     {
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         SqlDataReader dr = null;
         dr = mysql.setcommand("select dizhi from [file] where id='" + SqlText(class1.jiemi(TextBox3.Text)) + "'");
         if (dr.Read())
@@ -258,7 +258,7 @@ public partial class user_file : System.Web.UI.Page
             class1.showmessage("容量必须为纯数字");
             return;
         }
-        publicclass.DatabaseAccess mysql = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql = new publicclass.mysql(class1.zhong);
         SqlDataReader dr = null;
         dr = mysql.setcommand("EXEC [xiugai_rongliang] '" + SqlText(public_id) + "'," + size.ToString(CultureInfo.InvariantCulture));
         if (dr.Read())

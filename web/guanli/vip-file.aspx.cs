@@ -23,7 +23,7 @@ public partial class UserListPage : System.Web.UI.Page
         Response.CacheControl = "no-cache";
         Response.Cache.SetNoStore();
         publicclass.mycookie mycookie1 = new publicclass.mycookie();
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         if (!mysql1.setcommand("select id from [user] where (type='administrator' or type='administrators') and id='" + SqlText(mycookie1.value("userid")) + "'").HasRows)
         {
             Response.Write("管理员信息不正确");
@@ -44,7 +44,7 @@ public partial class UserListPage : System.Web.UI.Page
     {
         publicclass class1 = new publicclass();
 
-        publicclass.DatabaseAccess mysql1 = new publicclass.DatabaseAccess(class1.zhong);
+        publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         SqlDataReader sdr = null;
         sdr = mysql1.setcommand("select id from [user] order by id");
         while (sdr.Read())
