@@ -7,7 +7,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml.Linq;
 
-public partial class Default2 : System.Web.UI.Page
+public partial class upload : System.Web.UI.Page
 {
     public publicclass Helpers = new publicclass();
     public string userid="";
