@@ -52,7 +52,7 @@ public class publicclass
     {
         get
         {
-            int ii = 0;
+            int length = 0;
             string xmlPath = "/configuration/system.web/httpRuntime";
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.Load(HttpContext.Current.Server.MapPath("~/Web.Config"));
@@ -65,10 +65,10 @@ public class publicclass
                 xmlRead = new XmlNodeReader(xmlNode[count]);
                 if (xmlRead.Read())
                 {
-                    ii = int.Parse(xmlRead.GetAttribute("maxRequestLength") ?? "4096");//没有写时为ASP.NET的默认值4096KB
+                    length = int.Parse(xmlRead.GetAttribute("maxRequestLength") ?? "4096");//没有写时为ASP.NET的默认值4096KB
                 }
             }
-            return ii;
+            return length;
         }
     }
     /// <summary>
@@ -582,7 +582,6 @@ public class publicclass
         }
         public SqlDataReader setcommand(string mycom)//进行数据库的操作
         {
-            SqlDataReader  data12= null;
             if (conn1.State.ToString() == "Open")
             {
                 conn1.Close();
@@ -593,13 +592,10 @@ public class publicclass
        
 
             //get teh results in to direaer
-            data12 = myCommand.ExecuteReader();
-           
-            return data12;
+            return myCommand.ExecuteReader();
         }
         public SqlDataReader setcommand(string mycom, params SqlParameter[] parameters)//带参数的数据库操作
         {
-            SqlDataReader data12 = null;
             if (conn1.State.ToString() == "Open")
             {
                 conn1.Close();
@@ -607,8 +603,7 @@ public class publicclass
             conn1.Open();
             SqlCommand myCommand = new SqlCommand(mycom, conn1);
             myCommand.Parameters.AddRange(parameters);
-            data12 = myCommand.ExecuteReader();
-            return data12;
+            return myCommand.ExecuteReader();
         }
         public void close()//用于关闭数据库
         {
@@ -671,15 +666,14 @@ public class publicclass
         #region cookies
         public void addcookie(string item, string value)
         {
-            string bb1 = HttpUtility.UrlEncode(value + "李明").Trim();
-            string bb2 = qianming(bb1);
+            string md5 = qianming(HttpUtility.UrlEncode(value + "李明").Trim());
 
             if (HttpContext.Current.Request.Cookies[class1.jiami(item)] != null)
             {
                 HttpContext.Current.Request.Cookies.Remove(class1.jiami(item));
             }
             HttpContext.Current.Response.Cookies[class1.jiami(item)]["value"] = class1.jiami(HttpUtility.UrlEncode(value));
-            HttpContext.Current.Response.Cookies[class1.jiami(item)]["md5"] = class1.jiami(bb2);
+            HttpContext.Current.Response.Cookies[class1.jiami(item)]["md5"] = class1.jiami(md5);
         }
         public string value(string item)
         {
@@ -746,86 +740,83 @@ public class userclass
     public string Login(string userid, string password)
     {
         //用户登入
-        string wer = null;
-        SqlDataReader data13 = null;
-        publicclass.mysql data12 = new publicclass.mysql(class1.zhong);
-        data13 = data12.setcommand("EXEC [denglu] @userid,@password,@ip",
+        string back = null;
+        publicclass.mysql sql = new publicclass.mysql(class1.zhong);
+        SqlDataReader dr = sql.setcommand("EXEC [denglu] @userid,@password,@ip",
             new SqlParameter("@userid", userid.Trim()),
             new SqlParameter("@password", class1.jiami(password.Trim())),
             new SqlParameter("@ip", HttpContext.Current.Request.UserHostAddress ?? ""));
-        if (data13.Read() == true && data13.GetValue(0).ToString().Trim() == "ok")
+        if (dr.Read() == true && dr.GetValue(0).ToString().Trim() == "ok")
         {
-            publicclass.mycookie wer1 = new publicclass.mycookie();
-            wer1.addcookie("userid", userid.Trim());
-            data12.close();
-            return wer;
+            publicclass.mycookie cookie = new publicclass.mycookie();
+            cookie.addcookie("userid", userid.Trim());
+            sql.close();
+            return back;
         }
         else
         {
-            wer = "帐号或密码错误";
+            back = "帐号或密码错误";
         }
-        data12.close();
-        return wer;
+        sql.close();
+        return back;
     }
     public string Registered(string userid, string password, string type, string email, bool login)
     {
         //用户注册
-        string wer = null;
-        SqlDataReader data13 = null;
-        publicclass.mysql data12 = new publicclass.mysql(class1.zhong);
-        data13 = data12.setcommand("EXEC [zhuce] @userid,@password,@email,@size",
+        string back = null;
+        publicclass.mysql sql = new publicclass.mysql(class1.zhong);
+        SqlDataReader dr = sql.setcommand("EXEC [zhuce] @userid,@password,@email,@size",
             new SqlParameter("@userid", userid.Trim()),
             new SqlParameter("@password", class1.jiami(password.Trim())),
             new SqlParameter("@email", email.Trim()),
             new SqlParameter("@size", class1.maxsize));
-        if (data13.Read() == true)
+        if (dr.Read() == true)
         {
-            if (data13.GetValue(0).ToString().Trim() == "注册成功")
+            if (dr.GetValue(0).ToString().Trim() == "注册成功")
             {
-                data12.setcommand("update [user] set type=@type where id=@id",
+                sql.setcommand("update [user] set type=@type where id=@id",
                     new SqlParameter("@type", type.Trim()),
                     new SqlParameter("@id", userid.Trim()));
                 if (login == true)
                 {
-                    publicclass.mycookie wer1 = new publicclass.mycookie();
-                    wer1.addcookie("userid", userid.Trim());
+                    publicclass.mycookie cookie = new publicclass.mycookie();
+                    cookie.addcookie("userid", userid.Trim());
                 }
               
             }
             else
             {
-                wer = data13.GetValue(0).ToString().Trim();
+                back = dr.GetValue(0).ToString().Trim();
             }
         }
-        data12.close();
-        return wer;
+        sql.close();
+        return back;
     }
     public string RetrievePassword(string Conditions, string type)
     {
         //找回用户密码
-        string wer = "";
-        string message = "";
+        string back = "";
+        string password = "";
         string email = "";
         string myread = "select password,email,id from [user] where [" + (type ?? "").Replace("]", "]]") + "]=@conditions";
-        SqlDataReader data13 = null;
-        publicclass.mysql data12 = new publicclass.mysql(class1.zhong);
-        data13 = data12.setcommand(myread, new SqlParameter("@conditions", Conditions ?? ""));
-        if (data13.Read() == true)
+        publicclass.mysql sql = new publicclass.mysql(class1.zhong);
+        SqlDataReader dr = sql.setcommand(myread, new SqlParameter("@conditions", Conditions ?? ""));
+        if (dr.Read() == true)
         {
-            message = class1.jiemi(data13.GetValue(0).ToString().Trim());
-            email = data13.GetValue(1).ToString().Trim();
+            password = class1.jiemi(dr.GetValue(0).ToString().Trim());
+            email = dr.GetValue(1).ToString().Trim();
         }
         else
         {
-            wer = "查不到相关用户信息，请在用户名称中输入正确的用户id";
-            data12.close();
-            return wer;
+            back = "查不到相关用户信息，请在用户名称中输入正确的用户id";
+            sql.close();
+            return back;
         }
         MailAddress from = new MailAddress("user@mail.site.example", "N-SAVE用户管理组");
         MailAddress to = new MailAddress(email.Trim());
         MailMessage mymessage = new MailMessage(from, to);
         mymessage.Subject = "密码找回";
-        mymessage.Body = "用户名:" + data13.GetValue(2).ToString().Trim() + ",密码:" + message + "，请在<a href='" + class1.up + "vip-login.aspx'>" + class1.up + "vip-login.aspx</a>登陆";
+        mymessage.Body = "用户名:" + dr.GetValue(2).ToString().Trim() + ",密码:" + password + "，请在<a href='" + class1.up + "vip-login.aspx'>" + class1.up + "vip-login.aspx</a>登陆";
         mymessage.SubjectEncoding = System.Text.Encoding.GetEncoding("gb2312");
         mymessage.BodyEncoding = System.Text.Encoding.GetEncoding("gb2312");
         mymessage.IsBodyHtml = true;
@@ -837,32 +828,31 @@ public class userclass
         client.DeliveryMethod = SmtpDeliveryMethod.Network;
         // send it....     
         try { client.Send(mymessage); }
-        catch { data12.close(); throw; }
+        catch { sql.close(); throw; }
         // clean up
         mymessage.Dispose();
 
-        wer = "您的密码已发到你的邮箱(" + data13.GetValue(1).ToString().Trim() + ")";
-        data12.close();
-        return wer;
+        back = "您的密码已发到你的邮箱(" + dr.GetValue(1).ToString().Trim() + ")";
+        sql.close();
+        return back;
     }
     public string Update_usertype(string userid, string type)
     {
-        string wer = null;
-        SqlDataReader data13 = null;
-        publicclass.mysql data12 = new publicclass.mysql(class1.zhong);
-        data13 = data12.setcommand("select id from [user] where id=@id", new SqlParameter("@id", userid ?? ""));
-        if (data13.Read() == true)
+        string back = null;
+        publicclass.mysql sql = new publicclass.mysql(class1.zhong);
+        SqlDataReader dr = sql.setcommand("select id from [user] where id=@id", new SqlParameter("@id", userid ?? ""));
+        if (dr.Read() == true)
         {
-            data12.setcommand("update [user] set type=@type where id=@id",
+            sql.setcommand("update [user] set type=@type where id=@id",
                 new SqlParameter("@type", type ?? ""),
                 new SqlParameter("@id", userid ?? ""));
         }
         else
         {
-            wer = "帐号不存在";
+            back = "帐号不存在";
         }
-        data12.close();
-        return wer;
+        sql.close();
+        return back;
     }
 }
 
