@@ -28,9 +28,9 @@ public class jindu
     {
         if (il == 0)
             return 1;
-        if ((DateTime.Now.Ticks - time1.Ticks) / 10000000 == 0)
+        if ((DateTime.Now.Ticks - time1.Ticks) / TimeSpan.TicksPerSecond == 0)
             return il;
-        return il / ((DateTime.Now.Ticks-time1.Ticks)/10000000);
+        return il / ((DateTime.Now.Ticks - time1.Ticks) / TimeSpan.TicksPerSecond);
     }
     public string getspeedstring()
     {
@@ -49,17 +49,17 @@ public class jindu
         if (shenshi/60/60/24 >= 1)
         {
             back = back + (shenshi/60/60/24).ToString() + "天";
-            shenshi = shenshi % (((24*60)*60));
+            shenshi = shenshi % (24 * 60 * 60);
         }
         if (shenshi /60/60 >= 1)
         {
             back = back + (shenshi /60/ 60).ToString() + "小时";
-            shenshi = shenshi % (((60) * 60)); 
+            shenshi = shenshi % (60 * 60);
         }
         if (shenshi / 60  >= 1)
         {
             back = back + (shenshi / 60).ToString() + "分钟";
-            shenshi = shenshi % (60);
+            shenshi = shenshi % 60;
         }
         back = back + shenshi.ToString() + "秒";
         return back;
@@ -77,7 +77,7 @@ public class jindu
 
     private string zhuanhuan(long liang)
     {
-        double ji = System.Math.Round((double)liang, 2);
+        double ji = liang;
         int len = 0;
         while (ji / 1024 > 1)
         {
