@@ -98,7 +98,7 @@ public partial class FileDownloadPage : System.Web.UI.Page
                 responfile(true);
                 return;
             }
-            Page.Title = Label2.Text + " in " + Helpers.servername; ;
+            Page.Title = Label2.Text + " in " + Helpers.servername;
 
         }
 
@@ -128,24 +128,24 @@ public partial class FileDownloadPage : System.Web.UI.Page
             System.IO.FileStream fs = new System.IO.FileStream(Helpers.save + dizhi, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             Response.AddHeader("Content-length", (fs.Length - startpos).ToString().Trim());
             byte[] buffer = new byte[10240];
-            int flag = 0;
+            int count = 0;
             fs.Position = startpos;
-            doenjindu node = new doenjindu();
-            while ((flag = fs.Read(buffer, 0, 10240)) > 0 && Response.IsClientConnected)
+            downjindu node;
+            while ((count = fs.Read(buffer, 0, buffer.Length)) > 0 && Response.IsClientConnected)
             {
-                Response.OutputStream.Write(buffer, 0, flag);
+                Response.OutputStream.Write(buffer, 0, count);
                 Response.Flush();
 
                 if (Cache[Request.UserHostAddress.Trim()] == null)
                 {
-                    node = new doenjindu();
-                    node.addil(flag / 1024);
+                    node = new downjindu();
+                    node.addil(count / 1024);
                     Cache.Insert(Request.UserHostAddress.Trim(), node, null, DateTime.MaxValue, TimeSpan.FromSeconds(1));
                 }
                 else
                 {
-                    node = (doenjindu)Cache[Request.UserHostAddress.Trim()];
-                    node.addil(flag / 1024);
+                    node = (downjindu)Cache[Request.UserHostAddress.Trim()];
+                    node.addil(count / 1024);
                     Cache.Insert(Request.UserHostAddress.Trim(), node, null, DateTime.MaxValue, TimeSpan.FromSeconds(1));
                 }
                 Cache.Insert(Request.UserHostAddress.Trim() + "_" + Label1.Text.Trim(), "1", null, DateTime.Now.AddSeconds(2), TimeSpan.FromSeconds(0));
@@ -188,7 +188,7 @@ public partial class FileDownloadPage : System.Web.UI.Page
        
         if (Cache[Request.UserHostAddress.Trim()] != null)
         {
-            doenjindu node = (doenjindu)Cache[Request.UserHostAddress.Trim()];
+            downjindu node = (downjindu)Cache[Request.UserHostAddress.Trim()];
             if (node.speed() > Helpers.maxspeed)
             {
              

@@ -710,12 +710,12 @@ public class publicclass
         #endregion
     }
 }
-public class doenjindu
+public class downjindu
 {
     //用于计算带宽
     private DateTime start;
     private long il;
-    public doenjindu()
+    public downjindu()
     {
         start = System.DateTime.Now;
     }
