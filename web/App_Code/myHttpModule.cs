@@ -182,8 +182,7 @@ public class myHttpModule : IHttpModule
             app.Context.Cache.Insert(m_Id, jinduinfo, null, DateTime.MaxValue, TimeSpan.FromSeconds(10));
 
         BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-        HttpWorkerRequest pv1 = workerRequest;
-        Type tp1 = pv1.GetType();
+        Type tp1 = workerRequest.GetType();
         while (tp1 != null && tp1.FullName != "System.Web.Hosting.ISAPIWorkerRequest")
         {
             tp1 = tp1.BaseType;
@@ -198,9 +197,7 @@ public class myHttpModule : IHttpModule
     }
     protected string GetMultipartBoundary(string buff)
     {
-        string str1;
-        str1 = "\r\n" + buff.Substring(0, buff.IndexOf("\r\n"));
-        return str1;
+        return "\r\n" + buff.Substring(0, buff.IndexOf("\r\n"));
     }
     protected byte[] lianjiebyte(byte[] bs1, byte[] bs2)
     {
