@@ -30,7 +30,7 @@ public partial class guanli_login : System.Web.UI.Page
         {
 
             mycookie.addcookie("userid", uid.Text);
-            Label1.Text = ("登录成功");
+            Label1.Text = "登录成功";
             denglu.Visible = false;
             mysql.close();
         }

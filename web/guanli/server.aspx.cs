@@ -42,7 +42,7 @@ public partial class guanli_server : System.Web.UI.Page
             XmlDocument xmldoc = new XmlDocument();
             XmlNode xmlnode = null;
             XmlNode xmlnodes = null;
-            XmlElement item = xmldoc.CreateElement("add");
+            XmlElement item = null;
 
             xmldoc.Load(Server.MapPath("~/web.config"));
 
@@ -97,7 +97,6 @@ public partial class guanli_server : System.Web.UI.Page
 
             xmldoc.Save(Server.MapPath("~/web.config"));
 
-            xmldoc.Clone();
         }
         catch (Exception)
         {
@@ -129,14 +128,13 @@ public partial class guanli_server : System.Web.UI.Page
                              reader1 = new XmlNodeReader(nodeList[num]);
                             if (reader1.Read())
                             {
-                                TextBox1.Text = ((int.Parse(reader1.GetAttribute("maxRequestLength") ?? "4096") / 1024).ToString().Trim());
-                                TextBox2.Text = ((int.Parse(reader1.GetAttribute("executionTimeout")) / 60).ToString().Trim());
+                                TextBox1.Text = (int.Parse(reader1.GetAttribute("maxRequestLength") ?? "4096") / 1024).ToString().Trim();
+                                TextBox2.Text = (int.Parse(reader1.GetAttribute("executionTimeout")) / 60).ToString().Trim();
                             }
                        }
-                    doc.Clone();
                    
-                    TextBox3.Text = (class1.maxspeed.ToString());
-                    TextBox4.Text =(class1.maxsize.ToString());
+                    TextBox3.Text = class1.maxspeed.ToString();
+                    TextBox4.Text = class1.maxsize.ToString();
 
           }
         publicclass.mycookie mycookie = new publicclass.mycookie();
