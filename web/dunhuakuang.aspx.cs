@@ -34,12 +34,12 @@ public partial class dunhuakuang : System.Web.UI.Page
         //修改文件夹2
         if (caozuo == "gaiming")
         {
-            gaiming(Request["wenjianjia"].ToString().Trim(), Server.UrlDecode(Request.QueryString["name"]).Trim());
+            gaiming(Request["wenjianjia"].Trim(), Server.UrlDecode(Request.QueryString["name"]).Trim());
         }
         //文件发布3
         if (caozuo == "fabu")
         {
-            ShowPublishDialog(Request["file"].ToString().Trim(), Server.UrlDecode(Request.QueryString["name"]).Trim());
+            ShowPublishDialog(Request["file"].Trim(), Server.UrlDecode(Request.QueryString["name"]).Trim());
         }
         //建立 内网4
         if (caozuo == "Create_Network")
@@ -67,7 +67,7 @@ public partial class dunhuakuang : System.Web.UI.Page
         //上传进度8 (myHttpModule 记在 Cache[UploadID]，没有时不写)
         if (caozuo == "jindu")
         {
-            jindu jinduinfo = Cache[Request["UploadID"].ToString().Trim()] as jindu;
+            jindu jinduinfo = Cache[Request["UploadID"].Trim()] as jindu;
             if (jinduinfo != null)
                 Response.Write(jinduinfo.getbili() + " " + jinduinfo.getbiaozhun());
         }

@@ -14,7 +14,7 @@ public partial class user_buy_item : System.Web.UI.Page
     {
         class1.input_check();
 
-        Label1.Text=myc1.value("userid").ToString().Trim();
+        Label1.Text=myc1.value("userid").Trim();
         if (Label1.Text == "")
         {
             Response.Clear();

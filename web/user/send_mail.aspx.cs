@@ -18,7 +18,7 @@ public partial class user_send_mail : System.Web.UI.Page
         class1.input_check();
 
         
-        send_mail(Server.UrlDecode(Request.QueryString["Address"].ToString().Trim()), Request.QueryString["file"].ToString().Trim());
+        send_mail(Server.UrlDecode(Request.QueryString["Address"].Trim()), Request.QueryString["file"].Trim());
     }
 
     protected void send_mail(String Address,String file)

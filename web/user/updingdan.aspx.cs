@@ -12,7 +12,7 @@ public partial class user_updingdan : System.Web.UI.Page
     {
         class1.input_check();
 
-        string userid = myc1.value("userid").ToString().Trim();
+        string userid = myc1.value("userid").Trim();
         if (userid == "")
         {
             Response.Clear();
