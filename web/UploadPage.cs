@@ -15,18 +15,17 @@ public partial class UploadPage : System.Web.UI.Page
     {
         Config.input_check();
         FileClass class2 = new FileClass();
-        string guid = null;
-        guid = class2.CreateFile(UploadID.Value.Trim(), AttachFile.FileName.Trim(), Request.UserHostAddress.Trim(), TextBox3.Text.Trim());
+        string number = class2.CreateFile(UploadID.Value.Trim(), AttachFile.FileName.Trim(), Request.UserHostAddress.Trim(), TextBox3.Text.Trim());
         ResultTable.Visible = true;
         file.Style.Add("display","none");
         // When CreateFile returns null, the result table still shows but with no link.
-        if (guid != null)
+        if (number != null)
         {
-            id = guid;
+            id = number;
             // The link, its text and the copy box hold the same URL.
-            ResultLink.HRef = Config.up + "file.aspx?number=" + guid;
-            ResultLink.InnerHtml = Config.up + "file.aspx?number=" + guid;
-            TextBox1.Text = Config.up + "file.aspx?number=" + guid;
+            ResultLink.HRef = Config.up + "file.aspx?number=" + number;
+            ResultLink.InnerHtml = Config.up + "file.aspx?number=" + number;
+            TextBox1.Text = Config.up + "file.aspx?number=" + number;
         }
     }
     protected void Page_Load(object sender, EventArgs e)

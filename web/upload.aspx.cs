@@ -49,12 +49,12 @@ public partial class upload : System.Web.UI.Page
     public string maxRequestLength()
     {
         string unit ="";
-        int unitname = Helpers.maxRequestLength;
+        int max = Helpers.maxRequestLength;
       
-        unit=unitname.ToString()+"KB";
-        if ((unitname/1024) > 0)
+        unit=max.ToString()+"KB";
+        if ((max/1024) > 0)
         {
-            unit = (unitname / 1024).ToString() + "MB";
+            unit = (max / 1024).ToString() + "MB";
         }
         
         return unit;
