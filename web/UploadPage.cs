@@ -9,11 +9,11 @@ using System.Web.UI.HtmlControls;
 public partial class UploadPage : System.Web.UI.Page
 {
     public string id = "";
-    public publicclass Config = new publicclass();
+    public publicclass Helpers = new publicclass();
 
     protected void Upload_Click(object sender, EventArgs e)
     {
-        Config.input_check();
+        Helpers.input_check();
         FileClass class2 = new FileClass();
         string number = class2.CreateFile(UploadID.Value.Trim(), AttachFile.FileName.Trim(), Request.UserHostAddress.Trim(), TextBox3.Text.Trim());
         ResultTable.Visible = true;
@@ -23,17 +23,16 @@ public partial class UploadPage : System.Web.UI.Page
         {
             id = number;
             // The link, its text and the copy box hold the same URL.
-            ResultLink.HRef = Config.up + "file.aspx?number=" + number;
-            ResultLink.InnerHtml = Config.up + "file.aspx?number=" + number;
-            TextBox1.Text = Config.up + "file.aspx?number=" + number;
+            ResultLink.HRef = Helpers.up + "file.aspx?number=" + number;
+            ResultLink.InnerHtml = Helpers.up + "file.aspx?number=" + number;
+            TextBox1.Text = Helpers.up + "file.aspx?number=" + number;
         }
     }
     protected void Page_Load(object sender, EventArgs e)
     {
-        publicclass class1 = new publicclass();
         if (!this.Page.IsPostBack)
         {
-            int max = class1.maxRequestLength;
+            int max = Helpers.maxRequestLength;
             maxl.Text = max.ToString() + "KB";
             // Integer division: 2048 KB gives "2MB", 1536 KB gives "1MB" (the fraction is
             // dropped); below 1024 KB the KB text stays.
@@ -46,7 +45,7 @@ public partial class UploadPage : System.Web.UI.Page
             UploadID.Value = System.Guid.NewGuid().ToString();
             Cache.Remove(UploadID.Value);
         }
-        banbeng.Text = class1.banbeng();
-        Page.Title = class1.servername + "-文件上传";
+        banbeng.Text = Helpers.banbeng();
+        Page.Title = Helpers.servername + "-文件上传";
     }
 }

@@ -99,14 +99,13 @@ public partial class dunhuakuang : System.Web.UI.Page
     //文件发布
     protected void ShowPublishDialog(string id, string name)
     {
-        publicclass helpers = new publicclass();
         Response.Clear();
         Response.Write("你的文件" + HttpUtility.HtmlEncode(name.Trim()) + "<br />的网络地址为:<br />");
-        Response.Write("<a href='" + helpers.up + "file.aspx?number=" + HttpUtility.HtmlEncode(id.Trim()) + "' target ='_blank'>" + helpers.up + "file.aspx?number=" + HttpUtility.HtmlEncode(id.Trim()) + "</a><br />");
+        Response.Write("<a href='" + Helpers.up + "file.aspx?number=" + HttpUtility.HtmlEncode(id.Trim()) + "' target ='_blank'>" + Helpers.up + "file.aspx?number=" + HttpUtility.HtmlEncode(id.Trim()) + "</a><br />");
         Response.Write("复制以下地址，进行发布:<br />");
-        Response.Write("<input type='text' value='" + helpers.up + "file.aspx?number=" + HttpUtility.HtmlEncode(id.Trim()) + "' style='width:400px'/><br />");
+        Response.Write("<input type='text' value='" + Helpers.up + "file.aspx?number=" + HttpUtility.HtmlEncode(id.Trim()) + "' style='width:400px'/><br />");
         Response.Write("<input type =\"text\" value=\"在此输入邮箱地址,发送邮件提醒好友\" id=\"Address\" style=\"width: 256px\" onmousedown=\"document.getElementById('Address').value='';\"" +
-        "/><input type =\"button\" value=\"发送\" onclick=\"email_huifu.innerHTML='正在发送邮件...';makeRequest('"+helpers.up+"user/send_mail.aspx?Address='+escape(document.getElementById('Address').value)+'&file="+Network_Network.jsattr(id.Trim())+"',email_huifu);\"/>");
+        "/><input type =\"button\" value=\"发送\" onclick=\"email_huifu.innerHTML='正在发送邮件...';makeRequest('"+Helpers.up+"user/send_mail.aspx?Address='+escape(document.getElementById('Address').value)+'&file="+Network_Network.jsattr(id.Trim())+"',email_huifu);\"/>");
         Response.Write("<div id=\"email_huifu\"></div>");
         Response.End();
     }

@@ -80,7 +80,6 @@ public class Network_Create_Network : System.Web.UI.Page
             Label3.Visible = true;
             return;
         }
-        publicclass class1 = new publicclass();
         publicclass.mysql sql = new publicclass.mysql(class1.zhong);
        
        System.Data.SqlClient.SqlDataReader get = sql.setcommand("[Create_Network] '" + Network_name.Text.Trim().Replace("'", "''") + "','" + userid.Trim().Replace("'", "''") + "','" + class1.jiami(password1.Text.Trim()).Replace("'", "''") + "'");

@@ -39,7 +39,6 @@ public partial class DateListPage : System.Web.UI.Page
     }
     protected void LoadDateList()
     {
-        publicclass class1 = new publicclass();
       
           publicclass.mysql  mysql1 = new publicclass.mysql(class1.zhong);
           SqlDataReader sdr = null;

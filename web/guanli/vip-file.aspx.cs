@@ -42,7 +42,6 @@ public partial class UserListPage : System.Web.UI.Page
 
     protected void LoadUserList()
     {
-        publicclass class1 = new publicclass();
 
         publicclass.mysql mysql1 = new publicclass.mysql(class1.zhong);
         SqlDataReader sdr = null;
