@@ -156,8 +156,7 @@ public class FileClass
                     num = num * 1024 * 1024;
                     dw = "B";
                 }
-                string sizevale = System.Math.Round(num, 2).ToString().Trim();
-                size = sizevale + dw;
+                size = System.Math.Round(num, 2).ToString().Trim() + dw;
                 type = read1.GetValue(2).ToString().Trim();
                 mima = read1.GetValue(3).ToString().Trim();
                 dizhi = read1.GetValue(4).ToString().Trim();

@@ -109,8 +109,7 @@ public class FolderClass
                     num = num * 1024 * 1024;
                     dw = "B";
                 }
-                string sizevale = System.Math.Round(num, 2).ToString().Trim();
-                size =sizevale+dw;
+                size = System.Math.Round(num, 2).ToString().Trim() + dw;
                 Foldercount =read1.GetValue(1).ToString().Trim();
                 filecount = read1.GetValue(2).ToString().Trim();
             }

@@ -124,23 +124,23 @@ public class Network_Network : System.Web.UI.Page
         ID = ID.Substring(1);
         Response.Clear();
         publicclass.mysql sql = new publicclass.mysql(class1.zhong);
-        SqlDataReader resulst = sql.setcommand("[Networkinfo] '" + ID.Replace("'", "''") + "'");
-        if (resulst.Read())
+        SqlDataReader result = sql.setcommand("[Networkinfo] '" + ID.Replace("'", "''") + "'");
+        if (result.Read())
         {
-            Response.Write("局域网ID:<br />" + HttpUtility.HtmlEncode(resulst.GetValue(0).ToString().Trim()) + "<br />局域网名:<br />" + HttpUtility.HtmlEncode(resulst.GetValue(1).ToString().Trim()) + "<br />创建者:<br />" + HttpUtility.HtmlEncode(resulst.GetValue(2).ToString().Trim()) + "<br />");
+            Response.Write("局域网ID:<br />" + HttpUtility.HtmlEncode(result.GetValue(0).ToString().Trim()) + "<br />局域网名:<br />" + HttpUtility.HtmlEncode(result.GetValue(1).ToString().Trim()) + "<br />创建者:<br />" + HttpUtility.HtmlEncode(result.GetValue(2).ToString().Trim()) + "<br />");
         }
-        if (resulst.NextResult())
+        if (result.NextResult())
         {
-            if (resulst.Read())
+            if (result.Read())
             {
-                Response.Write("共有" + resulst.GetValue(0).ToString().Trim() + "文件夹");
+                Response.Write("共有" + result.GetValue(0).ToString().Trim() + "文件夹");
             }
         }
-        if (resulst.NextResult())
+        if (result.NextResult())
         {
-            if (resulst.Read())
+            if (result.Read())
             {
-                Response.Write("," + resulst.GetValue(0).ToString().Trim() + "个成员<br />");
+                Response.Write("," + result.GetValue(0).ToString().Trim() + "个成员<br />");
             }
         }
         sql.close();

@@ -102,8 +102,8 @@ public class Network_set_Network : System.Web.UI.Page
         close_Network1.Visible = false;
         exit_Network.Visible = false;
         exit_Network1.Visible = false;
-        HtmlTable hh = (HtmlTable)this.FindControl(id);
-        hh.Visible = true;
+        HtmlTable table = (HtmlTable)this.FindControl(id);
+        table.Visible = true;
 
     }
     protected void button_Click(object sender, EventArgs e)

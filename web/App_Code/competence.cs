@@ -27,10 +27,10 @@ public class competence
         System.Data.SqlClient.SqlDataReader read1 = sql1.setcommand("[file_competence] '" + sqltext(userid.Trim()) + "','" + sqltext(fileid.Trim()) + "'");
         if (read1.Read() && read1.GetValue(0).ToString().Trim() != "ok")
         {
-            string massage = read1.GetValue(0).ToString().Trim();
+            string message = read1.GetValue(0).ToString().Trim();
             sql1.close();
             HttpContext.Current.Response.Clear();
-            HttpContext.Current.Response.Write(massage);
+            HttpContext.Current.Response.Write(message);
             HttpContext.Current.Response.End();
             return false;
         }
@@ -43,10 +43,10 @@ public class competence
         System.Data.SqlClient.SqlDataReader read1 = sql1.setcommand("[folder_competence] '" + sqltext(userid.Trim()) + "','" + sqltext(folder.Trim()) + "','" + sqltext(type) + "'");
         if (read1.Read() && read1.GetValue(0).ToString().Trim() != "ok")
         {
-            string massage =  read1.GetValue(0).ToString().Trim();
+            string message =  read1.GetValue(0).ToString().Trim();
             sql1.close();
             HttpContext.Current.Response.Clear();
-            HttpContext.Current.Response.Write(massage);
+            HttpContext.Current.Response.Write(message);
             HttpContext.Current.Response.End();
             return false;
         }
@@ -61,10 +61,10 @@ public class competence
         System.Data.SqlClient.SqlDataReader read1 = sql1.setcommand("[Network_competence] '" + sqltext(userid.Trim()) + "','" + sqltext(Network.Trim()) + "'");
         if (read1.Read() && read1.GetValue(0).ToString().Trim() != "ok")
         {
-            string massage = read1.GetValue(0).ToString().Trim();
+            string message = read1.GetValue(0).ToString().Trim();
             sql1.close();
             HttpContext.Current.Response.Clear();
-            HttpContext.Current.Response.Write(massage);
+            HttpContext.Current.Response.Write(message);
             HttpContext.Current.Response.End();
             return false;
         }
