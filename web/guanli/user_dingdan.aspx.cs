@@ -44,8 +44,8 @@ public partial class user_dingdan : System.Web.UI.Page
         dingdan.Rows.Clear();
 
 
-        TableCell range = new TableCell();
-        TableRow range2 = new TableRow();
+        TableCell td1 = new TableCell();
+        TableRow tr1 = new TableRow();
 
 
 
@@ -55,70 +55,70 @@ public partial class user_dingdan : System.Web.UI.Page
 
         SqlDataReader sdr1 = mysql1.setcommand("select number,fu_dingdan,zuoyong,xiaoguo,youxiaoqi from [user_item] where " + SqlName(DropDownList1.SelectedValue.Trim()) + "='" + SqlText(tiaojian.Text.Trim()) + "' order by fu_dingdan");
 
-        range = new TableCell();
-        range.Style.Add("border", "#e5ecf9 thin solid; ");
-        range.Style.Add("width", "20%");
-        range.Text = "定单编号";
-        range2.Cells.Add(range);
-        range = new TableCell();
-        range.Style.Add("border", "#e5ecf9 thin solid; ");
-        range.Style.Add("width", "20%");
-        range.Text = "道具效果";
-        range2.Cells.Add(range);
-        range = new TableCell();
-        range.Style.Add("border", "#e5ecf9 thin solid; ");
-        range.Style.Add("width", "20%");
-        range.Text = "道具有效期";
-        range2.Cells.Add(range);
-        range = new TableCell();
-        range.Style.Add("border", "#e5ecf9 thin solid; ");
-        range.Style.Add("width", "20%");
-        range.Text = "定单状态";
-        range2.Cells.Add(range);
-        range = new TableCell();
-        range.Style.Add("border", "#e5ecf9 thin solid; ");
-        range.Style.Add("width", "20%");
-        range.Text = "操作";
-        range2.Cells.Add(range);
-        dingdan.Rows.Add(range2);
+        td1 = new TableCell();
+        td1.Style.Add("border", "#e5ecf9 thin solid; ");
+        td1.Style.Add("width", "20%");
+        td1.Text = "定单编号";
+        tr1.Cells.Add(td1);
+        td1 = new TableCell();
+        td1.Style.Add("border", "#e5ecf9 thin solid; ");
+        td1.Style.Add("width", "20%");
+        td1.Text = "道具效果";
+        tr1.Cells.Add(td1);
+        td1 = new TableCell();
+        td1.Style.Add("border", "#e5ecf9 thin solid; ");
+        td1.Style.Add("width", "20%");
+        td1.Text = "道具有效期";
+        tr1.Cells.Add(td1);
+        td1 = new TableCell();
+        td1.Style.Add("border", "#e5ecf9 thin solid; ");
+        td1.Style.Add("width", "20%");
+        td1.Text = "定单状态";
+        tr1.Cells.Add(td1);
+        td1 = new TableCell();
+        td1.Style.Add("border", "#e5ecf9 thin solid; ");
+        td1.Style.Add("width", "20%");
+        td1.Text = "操作";
+        tr1.Cells.Add(td1);
+        dingdan.Rows.Add(tr1);
         while (sdr1.Read())
         {
-            range2 = new TableRow();
+            tr1 = new TableRow();
 
-            range = new TableCell();
-            range.Style.Add("border", "#e5ecf9 thin solid; ");
-            range.Text = sdr1.GetValue(0).ToString().Trim();
-            range2.Cells.Add(range);
+            td1 = new TableCell();
+            td1.Style.Add("border", "#e5ecf9 thin solid; ");
+            td1.Text = sdr1.GetValue(0).ToString().Trim();
+            tr1.Cells.Add(td1);
 
-            range = new TableCell();
-            range.Style.Add("border", "#e5ecf9 thin solid; ");
-            range.Text = sdr1.GetValue(2).ToString().Trim() + sdr1.GetValue(3).ToString().Trim() + "MB";
-            range2.Cells.Add(range);
+            td1 = new TableCell();
+            td1.Style.Add("border", "#e5ecf9 thin solid; ");
+            td1.Text = sdr1.GetValue(2).ToString().Trim() + sdr1.GetValue(3).ToString().Trim() + "MB";
+            tr1.Cells.Add(td1);
 
-            range = new TableCell();
-            range.Style.Add("border", "#e5ecf9 thin solid; ");
-            range.Text = sdr1.GetValue(4).ToString().Trim() + "天";
-            range2.Cells.Add(range);
+            td1 = new TableCell();
+            td1.Style.Add("border", "#e5ecf9 thin solid; ");
+            td1.Text = sdr1.GetValue(4).ToString().Trim() + "天";
+            tr1.Cells.Add(td1);
 
-            range = new TableCell();
-            range.Style.Add("border", "#e5ecf9 thin solid; ");
+            td1 = new TableCell();
+            td1.Style.Add("border", "#e5ecf9 thin solid; ");
             if (sdr1.GetValue(1).ToString().Trim() == "")
             {
-                range.Text = "未支付定单";
+                td1.Text = "未支付定单";
             }
-            else { range.Text = "已付款"; }
-            range2.Cells.Add(range);
+            else { td1.Text = "已付款"; }
+            tr1.Cells.Add(td1);
 
-            range = new TableCell();
-            range.Style.Add("border", "#e5ecf9 thin solid; ");
+            td1 = new TableCell();
+            td1.Style.Add("border", "#e5ecf9 thin solid; ");
             button1 = new LinkButton();
             button1.Text = "确认支付";
             button1.ToolTip = sdr1.GetValue(0).ToString().Trim();
             button1.ID = "fu" + button1.ToolTip; // 固定ID: 点击后LoadOrders()重建时ID不变
             button1.Click += new EventHandler(this.LinkButton1_Click);//动态按钮（LinkButton)增加一个动态事件 
-            range.Controls.Add(button1);
-            range2.Cells.Add(range);
-            dingdan.Rows.Add(range2);
+            td1.Controls.Add(button1);
+            tr1.Cells.Add(td1);
+            dingdan.Rows.Add(tr1);
         }
         mysql1.close();
     }
